@@ -1,0 +1,49 @@
+#region Using Statements
+using System;
+using Microsoft.Xna.Framework;
+#endregion
+
+namespace SYBETRO
+{
+    /// <summary>
+    /// Overlap helpers for axis-aligned rectangles. Results are in the same pixel units as the
+    /// rectangles.
+    /// </summary>
+    public static class RectangleExtensions
+    {
+        /// <summary>
+        /// This method finds out the depth of an intersection and use that value 
+        /// to resolve the collision over the shallow axis.
+        /// </summary>
+        /// <param name="rectA">First Bounding Rectangle</param>
+        /// <param name="rectB">Second Bounding Rectangle</param>
+        /// <returns>Intersection Depth</returns>
+        public static Vector2 GetIntersectionDepth(this Rectangle rectA, Rectangle rectB)
+        {
+            // Calculate half sizes.
+            float halfWidthA = rectA.Width / 2.0f;
+            float halfHeightA = rectA.Height / 2.0f;
+            float halfWidthB = rectB.Width / 2.0f;
+            float halfHeightB = rectB.Height / 2.0f;
+
+            // Calculate centers.
+            Vector2 centerA = new Vector2(rectA.Left + halfWidthA, rectA.Top + halfHeightA);
+            Vector2 centerB = new Vector2(rectB.Left + halfWidthB, rectB.Top + halfHeightB);
+
+            // Calculate current and minimum-non-intersecting distances between centers.
+            float distanceX = centerA.X - centerB.X;
+            float distanceY = centerA.Y - centerB.Y;
+            float minDistanceX = halfWidthA + halfWidthB;
+            float minDistanceY = halfHeightA + halfHeightB;
+
+            // If we are not intersecting at all, return (0, 0).
+            if (Math.Abs(distanceX) >= minDistanceX || Math.Abs(distanceY) >= minDistanceY)
+                return Vector2.Zero;
+
+            // Calculate and return intersection depths.
+            float depthX = distanceX > 0 ? minDistanceX - distanceX : -minDistanceX - distanceX;
+            float depthY = distanceY > 0 ? minDistanceY - distanceY : -minDistanceY - distanceY;
+            return new Vector2(depthX, depthY);
+        }
+    }
+}
