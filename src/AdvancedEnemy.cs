@@ -88,7 +88,7 @@ namespace SYBETRO
         Puzzle puzzle;
        
         // Explosion colours for destroying enemy
-        static readonly Color[] explosionColors = new Color[] { Color.White, Color.TransparentWhite, Color.SteelBlue, Color.Snow, Color.SlateGray, Color.Gray };
+        static readonly Color[] explosionColors = new Color[] { Color.White, Color.Transparent, Color.SteelBlue, Color.Snow, Color.SlateGray, Color.Gray };
 
         #endregion
 

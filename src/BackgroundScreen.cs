@@ -84,7 +84,7 @@ namespace SYBETRO
 
             // Blending is off because the background is opaque and fills the whole viewport, so
             // nothing behind it needs to show through.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(blendState: BlendState.Opaque);
 
             spriteBatch.Draw(backgroundTexture, fullscreen,
                              new Color(fade, fade, fade));

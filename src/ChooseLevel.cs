@@ -237,7 +237,7 @@ namespace SYBETRO
 
             // BackToFront sorting makes layer depth decide draw order: background at 1 is behind,
             // HUD at .1 and text at 0 are in front.
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None, cameraTransformMatrix);
+            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, transformMatrix: cameraTransformMatrix);
 
             // Alpha 100 makes the background partly transparent.
             spriteBatch.Draw(backgroundTexture, position, null, new Color(255, 255, 255, 100), 0f, new Vector2(0, 0), 1.0f, SpriteEffects.None, 1f);

@@ -118,10 +118,10 @@ namespace SYBETRO
                 
                  
                Rectangle fullScreen =  new Rectangle(0, 0, viewport.Width, viewport.Height);
-               spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+               spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 // An alpha of 100 dims the background behind the controller picture.
                 spriteBatch.Draw(backgroundTexture, fullScreen, new Color(255, 255, 255,
-                              (byte)(100)));
+                              (100)));
                 // The pad image is centred on screen at 0.9 scale.
                 spriteBatch.Draw(Pad, new Vector2((viewport.Width / 2), (viewport.Height / 2)), null, Color.White, 0, new Vector2(Pad.Width / 2, Pad.Height / 2), 0.9f, SpriteEffects.None, 0f);
                 spriteBatch.DrawString(gameFont, ControllerText1, ControllerTextPos1, Color.White, 0, Vector2.Zero, 0.7f, SpriteEffects.None, 0);

@@ -174,11 +174,11 @@ namespace SYBETRO
             Viewport ViewPort = ScreenManager.GraphicsDevice.Viewport;
             Rectangle fullscreen = new Rectangle(0, 0, ViewPort.Width, ViewPort.Height);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(blendState: BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, fullscreen, new Color(255, 255, 255, 100));
 
-            spriteBatch.Draw(Avatar[currentAvatar], AvatarPos, null, new Color(255, 255, 255, fade), 0, new Vector2(Avatar[currentAvatar].Width / 2, Avatar[currentAvatar].Height / 2), scale[currentAvatar], SpriteEffects.None, 0);
+            spriteBatch.Draw(Avatar[currentAvatar], AvatarPos, null, new Color(255, 255, 255, (int)fade), 0, new Vector2(Avatar[currentAvatar].Width / 2, Avatar[currentAvatar].Height / 2), scale[currentAvatar], SpriteEffects.None, 0);
             //credits list
             for (int i = 0; i < MAX_CREDITS; i++)
             {

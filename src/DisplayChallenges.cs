@@ -216,7 +216,7 @@ namespace SYBETRO
         /// <summary>
         /// Out-of-range indexes give an empty name, as getDiscription does.
         /// </summary>
-        public String getName(int i)
+        public static String getName(int i)
         {
             if (i == 0)
                 return ChallangeStrings.Challanges.AloneInDark;
@@ -314,7 +314,7 @@ namespace SYBETRO
                 Matrix.CreateTranslation(-cameraPositionAxis.X, -cameraPositionAxis.Y, 0);
             // BackToFront draws higher depths first: the background at 1 ends up behind the bar at
             // 0.1, and the text and button at 0 go on top.
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None,
+            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, transformMatrix:
                               view);
             // Drawn at the camera position, which the view matrix cancels, so the background stays
             // fixed on screen; alpha 100 leaves it partly transparent.

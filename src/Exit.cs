@@ -33,7 +33,7 @@ namespace SYBETRO
         {
             exit_texture = content.Load<Texture2D>(@"Game\Objects\Exit");
             // fade is 0 by default here, so the exit starts fully transparent.
-            exit_Colour = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, fade);
+            exit_Colour = new Microsoft.Xna.Framework.Color(255, 255, 255, (int)fade);
 
             position = startpos;
 
@@ -73,7 +73,7 @@ namespace SYBETRO
                 fade -= 5;
             }
 
-            exit_Colour = new Color(255, 255, 255, fade);
+            exit_Colour = new Color(255, 255, 255, (int)fade);
         }
 
         private void PlayerCollision(Player player, Helper helper)
@@ -97,7 +97,7 @@ namespace SYBETRO
         private void SonarCollision(Sonar sonar)
         {
             // Only a white player sonar lights the exit.
-            if (sonar.alive == true && sonar.sonar_Colour == Microsoft.Xna.Framework.Graphics.Color.White)
+            if (sonar.alive == true && sonar.sonar_Colour == Microsoft.Xna.Framework.Color.White)
             {
                 double dSonar = Vector2.Distance(position, sonar.position);
                 double rSonar = (Width / 2) + sonar.radius;

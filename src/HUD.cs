@@ -208,6 +208,22 @@ namespace SYBETRO
         /// <param name="cameraPosition"></param>
         private void DisplayFPS(SpriteBatch spriteBatch, Vector2 cameraPosition, GameTime gameTime)
         {
+            // Frames drawn are counted over each second of game time, and the figure shown is the
+            // count for the last whole second.
+            _FPS += 1;
+            _TotalTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
+
+            if (_TotalTime >= 1)
+            {
+                _DisplayFPS = _FPS / _TotalTime;
+                _FPS = 0;
+                _TotalTime = 0;
+            }
+
+            hudLocation = new Vector2(cameraPosition.X + 600, cameraPosition.Y + 30);
+            objString = "FPS: " + _DisplayFPS.ToString("0");
+            spriteBatch.DrawString(HUDFont, objString, hudLocation, Color.White, 0,
+                            new Vector2(0, 0), 1f, SpriteEffects.None, 0);
         }
         #endregion
     }

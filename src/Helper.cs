@@ -92,7 +92,7 @@ namespace SYBETRO
 
             sonar = new Sonar();
             sonar.alive = false;
-            sonar.sonar_Colour = Microsoft.Xna.Framework.Graphics.Color.White;
+            sonar.sonar_Colour = Microsoft.Xna.Framework.Color.White;
 
             // Width and Height are the scaled sprite size, e.g. a 100 px texture gives 30.
             Width = helper_texture.Width;

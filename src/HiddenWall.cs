@@ -46,7 +46,7 @@ namespace SYBETRO
             position = Position;
             isLit = false;
             // fade is still 0 here, so the wall starts fully transparent.
-            colour = new Color(255, 255, 255, fade);
+            colour = new Color(255, 255, 255, (int)fade);
             fade = 0;
             depth = 0.3f;
             scale = 1f;
@@ -95,7 +95,7 @@ namespace SYBETRO
             {
                 fade -= 5;
             }
-            colour = new Color(255, 255, 255, fade);
+            colour = new Color(255, 255, 255, (int)fade);
         }
 
         public void Draw(SpriteBatch spriteBatch)
@@ -116,7 +116,7 @@ namespace SYBETRO
         /// </summary>
         private bool PlayerSonar(Sonar playerSonar)
         {
-            if (playerSonar.alive == true && playerSonar.sonar_Colour == Microsoft.Xna.Framework.Graphics.Color.White)
+            if (playerSonar.alive == true && playerSonar.sonar_Colour == Microsoft.Xna.Framework.Color.White)
             {
                 double dSonar = Vector2.Distance(position, playerSonar.position);
                 double rSonar = (widthTexture / 2) + playerSonar.radius;

@@ -234,7 +234,7 @@ namespace SYBETRO
                 // word does not shift.
                 Vector2 textPosition = (viewportSize - textSize) / 2;
 
-                Color color = new Color(255, 255, 255, TransitionAlpha);
+                Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 // The timer starts at 200 ms, so the first frame already shows one dot.
                 loadAnimationTimer += gameTime.ElapsedGameTime;

@@ -116,7 +116,7 @@ namespace SYBETRO
 
             // Fade the popup alpha during transitions.
             Color gradientColor = new Color(255, 255, 255, 50);
-            Color textColor = new Color(255, 255, 255, TransitionAlpha);
+            Color textColor = new Color(255, 255, 255, (int)TransitionAlpha);
 
             spriteBatch.Begin();
 

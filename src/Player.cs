@@ -39,6 +39,10 @@ namespace SYBETRO
         float previousBottom;
         public bool triggerpressed;
         public bool superfired;
+        /// <summary>
+        /// Set by Puzzle when it builds the ship; nothing reads it yet.
+        /// </summary>
+        public int multiple;
 
         //POWER UP STUFF
         public int powerUp; // 4 = speed,5 = invunerable

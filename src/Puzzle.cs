@@ -593,7 +593,7 @@ namespace SYBETRO
             bloomComponent.Draw(gameTime);
             // Sprites are drawn in world space through the camera offset, and BackToFront sorting
             // means layer depth, not call order, decides what draws on top.
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None, cameraTransform); //world transform
+            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, transformMatrix: cameraTransform); //world transform
 
             if (OptionsMenuScreen.viewtutorial)
             {

@@ -65,7 +65,7 @@ namespace SYBETRO
         {
             background_texture = content.Load<Texture2D>("Game\\Objects\\Trap");
             position = startpos;
-            background_Colour = new Color(255, 255, 255, fade);
+            background_Colour = new Color(255, 255, 255, (int)fade);
             this.Width = background_texture.Width;
             this.Height = background_texture.Height;
             // Stored size is the texture size times the drawing scale of 9; a 32-pixel texture
@@ -93,7 +93,7 @@ namespace SYBETRO
                 if (fade > 10)
                     fade -= 2;
 
-            background_Colour = new Color(255, 255, 255, fade);
+            background_Colour = new Color(255, 255, 255, (int)fade);
         }
         public void Draw(SpriteBatch spriteBatch)
         {
@@ -169,7 +169,7 @@ namespace SYBETRO
             sonar_texture = content.Load<Texture2D>("Game/Weapons/Sonar");
         }
 
-        readonly static Color[] explosionColors = new Color[]{Color.White, Color.TransparentWhite, Color.SteelBlue, Color.Snow, Color.SlateGray, Color.Gray};
+        readonly static Color[] explosionColors = new Color[]{Color.White, Color.Transparent, Color.SteelBlue, Color.Snow, Color.SlateGray, Color.Gray};
 
         public void Update(ref Player player, ref Helper helper, ref int enemykillcounter)
         {

@@ -42,7 +42,7 @@ namespace SYBETRO
         private Dictionary<string, int> Trap_Type = new Dictionary<string, int>();
         private static readonly Color[] explosionColors =
 {
-    Color.White, Color.TransparentWhite, Color.SteelBlue, Color.Snow, Color.SlateGray, Color.Gray
+    Color.White, Color.Transparent, Color.SteelBlue, Color.Snow, Color.SlateGray, Color.Gray
 };
 
         public Traps(ContentManager tempContent, Vector2 Inital_Position, string trapType, Puzzle puzzle)

@@ -131,7 +131,7 @@ namespace SYBETRO
             Viewport currentViewport = ScreenManager.GraphicsDevice.Viewport;
             Rectangle screenRectangle = new Rectangle(0, 0, currentViewport.Width, currentViewport.Height);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // The page is stretched to the current viewport size.
             spriteBatch.Draw(tutorial, screenRectangle, new Color(255, 255, 255, 255));
             DrawHUD(spriteBatch);

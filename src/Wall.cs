@@ -20,7 +20,7 @@ namespace SYBETRO
         //Particle System Colours
         static readonly Color[] explosionColors = new Color[]
         {
-            Color.White, Color.TransparentWhite, Color.SlateGray, Color.Gray, Color.WhiteSmoke
+            Color.White, Color.Transparent, Color.SlateGray, Color.Gray, Color.WhiteSmoke
         };
 
         ContentManager content;
@@ -74,7 +74,7 @@ namespace SYBETRO
             content = tempContent;
             position = Position;
             isLit = false;
-            colour = new Color(255, 255, 255, fade);//The transparency matches the decay of the torch in the game
+            colour = new Color(255, 255, 255, (int)fade);//The transparency matches the decay of the torch in the game
             fade = 0;
             depth = 0.3f;
             scale = 1.0f;//Scale to the texural resized
@@ -191,7 +191,7 @@ namespace SYBETRO
             {
                 fade = (byte)(fade - 5);
             }
-            colour = new Color(255, 255, 255, fade); //this matches the fade of the spotlight torch
+            colour = new Color(255, 255, 255, (int)fade); //this matches the fade of the spotlight torch
 #endregion
         }
 
