@@ -245,7 +245,7 @@ namespace SYBETRO
                 message += new string('.', count);
 
 
-                spriteBatch.Begin();
+                spriteBatch.Begin(blendState: BlendState.NonPremultiplied);
                 spriteBatch.DrawString(font, message, textPosition, color);
                 spriteBatch.End();
             }

@@ -118,7 +118,7 @@ namespace SYBETRO
             Color gradientColor = new Color(255, 255, 255, 50);
             Color textColor = new Color(255, 255, 255, (int)TransitionAlpha);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(blendState: BlendState.NonPremultiplied);
 
             //DRAW MENU BOX GRADIENT AND THE TEXT THERE IN.
             spriteBatch.Draw(gradientTexture, backgroundRectangle, gradientColor);
