@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SYBETRO.Tests
+{
+    /// <summary>
+    /// Plays a test's script in the game, run in the test process as Program.Main runs it. One
+    /// game serves every test (a second game in one process crashes in the GL driver): each
+    /// script starts, as the game does, on the background and the main menu, with a fresh save in
+    /// its own folder and pad one connected through the stand-in gamepad. A script yields an int
+    /// to wait that many frames, or a Func&lt;bool&gt; to wait until it holds; it runs from the
+    /// game's own Update, after the screens have updated.
+    /// </summary>
+    sealed class GameRun
+    {
+        const int FrameLimit = 60 * 240;
+
+        static Game1 game;
+        static Runner runner;
+        static Exception gameFailure;
+
+        IEnumerator<object> script;
+        int waitFrames;
+        Func<bool> waitUntil;
+        int waitLimit;
+        Exception failure;
+        readonly ManualResetEventSlim done = new ManualResetEventSlim();
+
+        public ScreenManager Manager;
+        public int Frame;
+        public bool ScriptDone;
+        public bool ExitedByGame;
+
+        public Game1 Game1
+        {
+            get { return game; }
+        }
+
+        /// <summary>
+        /// Plays a script, starting the game first if this is the first one.
+        /// </summary>
+        public static GameRun Play(Func<GameRun, IEnumerable<object>> steps, string saveFolder = null)
+        {
+            if (game == null)
+                StartGame();
+            if (gameFailure != null)
+                throw new InvalidOperationException("The game has stopped.", gameFailure);
+
+            GameRun run = new GameRun();
+            run.script = steps(run).GetEnumerator();
+            run.SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "sybetro-tests", Guid.NewGuid().ToString("N"));
+            runner.Next = run;
+
+            if (!run.done.Wait(TimeSpan.FromMinutes(5)))
+                throw new TimeoutException("The game did not finish the script.");
+            if (gameFailure != null)
+                ExceptionDispatchInfo.Capture(gameFailure).Throw();
+            if (run.failure != null)
+                ExceptionDispatchInfo.Capture(run.failure).Throw();
+            return run;
+        }
+
+        public string SaveFolder;
+
+        static void StartGame()
+        {
+            ManualResetEventSlim started = new ManualResetEventSlim();
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    game = new Game1();
+                    runner = new Runner(game);
+                    game.Components.Add(runner);
+                    game.Exiting += (sender, e) => e.Cancel = runner.ExitRequested();
+                    started.Set();
+                    game.Run();
+                }
+                catch (Exception e)
+                {
+                    gameFailure = e;
+                    if (runner != null && runner.Current != null)
+                        runner.Current.done.Set();
+                }
+                started.Set();
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            started.Wait();
+        }
+
+        /// <summary>
+        /// Starts this script the way the game starts.
+        /// </summary>
+        void Begin(ScreenManager manager)
+        {
+            Manager = manager;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveFolder);
+            SaveLoad.gameData = null;
+            OptionsMenuScreen.levelIndex = -1;
+            OptionsMenuScreen.viewtutorial = true;
+            CurrentPlayer.setPIndex(PlayerIndex.One);
+            CurrentPlayer.setHIndex(PlayerIndex.Two);
+
+            foreach (GameScreen screen in manager.GetScreens())
+                manager.RemoveScreen(screen);
+            manager.AddScreen(new BackgroundScreen(), null);
+            manager.AddScreen(new MainMenuScreen(), null);
+
+            for (int pad = 1; pad <= 4; pad++)
+                StartupHook.Execute("disconnect " + pad);
+            Pad("connect 1");
+        }
+
+        /// <summary>
+        /// Runs the script on; false once it has ended.
+        /// </summary>
+        bool Step()
+        {
+            Frame++;
+
+            try
+            {
+                if (Frame > FrameLimit)
+                    throw new TimeoutException("The script ran past " + FrameLimit + " frames.");
+
+                if (waitUntil != null)
+                {
+                    if (!waitUntil())
+                    {
+                        if (--waitLimit < 0)
+                            throw new TimeoutException("Waited too long at frame " + Frame + "; screens: " +
+                                                       string.Join(", ", Screens.Select(s => s.GetType().Name + " " + s.ScreenState)));
+                        return true;
+                    }
+                    waitUntil = null;
+                }
+                if (waitFrames > 0)
+                {
+                    waitFrames--;
+                    return true;
+                }
+
+                if (!script.MoveNext())
+                {
+                    ScriptDone = true;
+                    return false;
+                }
+                if (script.Current is int)
+                    waitFrames = (int)script.Current;
+                else if (script.Current is Func<bool>)
+                {
+                    waitUntil = (Func<bool>)script.Current;
+                    waitLimit = 60 * 20;
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                failure = e;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Runs the scripts from the game's Update, one after another.
+        /// </summary>
+        sealed class Runner : GameComponent
+        {
+            public volatile GameRun Next;
+            public GameRun Current;
+
+            public Runner(Game game) : base(game)
+            {
+            }
+
+            /// <summary>
+            /// A script that makes the game exit ends there; the game itself stays for the next.
+            /// </summary>
+            public bool ExitRequested()
+            {
+                if (Current == null)
+                    return false;
+                Current.ExitedByGame = true;
+                Finish();
+                return true;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (Current == null && Next != null)
+                {
+                    Current = Next;
+                    Next = null;
+                    Current.Begin(Game.Components.OfType<ScreenManager>().Single());
+                }
+                if (Current != null && !Current.Step())
+                    Finish();
+            }
+
+            void Finish()
+            {
+                GameRun run = Current;
+                Current = null;
+                run.done.Set();
+            }
+        }
+
+        #region Script helpers
+
+        /// <summary>
+        /// Runs a stand-in gamepad command, such as "pad 1 A=1".
+        /// </summary>
+        public void Pad(string command)
+        {
+            Assert.True(StartupHook.Execute(command), command);
+        }
+
+        /// <summary>
+        /// Presses and releases controls of a pad, each held long enough to be seen.
+        /// </summary>
+        public IEnumerable<object> Press(string controls, int pad = 1)
+        {
+            Pad("pad " + pad + " " + controls.Replace(" ", "=1 ") + "=1");
+            yield return 4;
+            Pad("pad " + pad + " " + controls.Replace(" ", "=0 ") + "=0");
+            yield return 4;
+        }
+
+        public GameScreen[] Screens
+        {
+            get { return Manager.GetScreens(); }
+        }
+
+        /// <summary>
+        /// The topmost screen that is not on its way out.
+        /// </summary>
+        public GameScreen Top
+        {
+            get { return Screens.LastOrDefault(s => !s.IsExiting); }
+        }
+
+        /// <summary>
+        /// Waits until a screen of type T is the top screen and has finished coming on.
+        /// </summary>
+        public Func<bool> Shown<T>() where T : GameScreen
+        {
+            return () => Top is T && Top.ScreenState == ScreenState.Active;
+        }
+
+        public T Screen<T>() where T : GameScreen
+        {
+            return Screens.OfType<T>().Single();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Reads a private field of one of the game's objects.
+        /// </summary>
+        public static T Field<T>(object target, string name)
+        {
+            return (T)FindField(target.GetType(), name).GetValue(target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            FindField(target.GetType(), name).SetValue(target, value);
+        }
+
+        static FieldInfo FindField(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null)
+                    return field;
+            }
+            throw new MissingFieldException(name);
+        }
+    }
+}
