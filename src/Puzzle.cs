@@ -337,6 +337,7 @@ namespace SYBETRO
                 
 
                 // Plays music between two tracks
+                audio.Update();
                 if (puzzlecue.IsStopped == true 
                     && puzzlecue.Name == "track")
                 {

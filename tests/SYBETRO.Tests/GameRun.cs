@@ -6,6 +6,8 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -119,6 +121,8 @@ namespace SYBETRO.Tests
             for (int pad = 1; pad <= 4; pad++)
                 StartupHook.Execute("disconnect " + pad);
             Pad("connect 1");
+            waitUntil = () => GamePad.GetState(PlayerIndex.One).IsConnected;
+            waitLimit = 60 * 5;
         }
 
         /// <summary>
@@ -174,13 +178,29 @@ namespace SYBETRO.Tests
         /// <summary>
         /// Runs the scripts from the game's Update, one after another.
         /// </summary>
-        sealed class Runner : GameComponent
+        sealed class Runner : DrawableGameComponent
         {
             public volatile GameRun Next;
             public GameRun Current;
+            public int Draws;
+            public Color[] Capture;
 
             public Runner(Game game) : base(game)
             {
+                // Drawn last, so a capture holds the finished frame.
+                DrawOrder = int.MaxValue;
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
+                Draws++;
+                if (Capture != null && Capture.Length == 0)
+                {
+                    PresentationParameters pp = GraphicsDevice.PresentationParameters;
+                    Color[] pixels = new Color[pp.BackBufferWidth * pp.BackBufferHeight];
+                    GraphicsDevice.GetBackBufferData(pixels);
+                    Capture = pixels;
+                }
             }
 
             /// <summary>
@@ -231,9 +251,47 @@ namespace SYBETRO.Tests
         public IEnumerable<object> Press(string controls, int pad = 1)
         {
             Pad("pad " + pad + " " + controls.Replace(" ", "=1 ") + "=1");
-            yield return 4;
+            yield return Drawn(2);
             Pad("pad " + pad + " " + controls.Replace(" ", "=0 ") + "=0");
-            yield return 4;
+            yield return Drawn(2);
+        }
+
+        /// <summary>
+        /// Waits until count more frames have been drawn. The pads are read once a drawn frame,
+        /// and a slow frame may run several updates, so a press is held across two draws.
+        /// </summary>
+        public Func<bool> Drawn(int count)
+        {
+            int target = runner.Draws + count;
+            return () => runner.Draws >= target;
+        }
+
+        /// <summary>
+        /// Grabs the next finished frame; Pixels then holds it.
+        /// </summary>
+        public IEnumerable<object> CaptureFrame()
+        {
+            runner.Capture = new Color[0];
+            yield return (Func<bool>)(() => runner.Capture.Length > 0);
+            Pixels = runner.Capture;
+            runner.Capture = null;
+        }
+
+        public Color[] Pixels;
+
+        /// <summary>
+        /// How many pixels of the last captured frame inside an area are brighter than half.
+        /// </summary>
+        public int BrightPixels(Rectangle area)
+        {
+            int width = Game1.GraphicsDevice.PresentationParameters.BackBufferWidth;
+            int count = 0;
+            area = Rectangle.Intersect(area, new Rectangle(0, 0, width, Pixels.Length / width));
+            for (int y = area.Top; y < area.Bottom; y++)
+                for (int x = area.Left; x < area.Right; x++)
+                    if (Pixels[y * width + x].R > 128)
+                        count++;
+            return count;
         }
 
         public GameScreen[] Screens
@@ -262,7 +320,69 @@ namespace SYBETRO.Tests
             return Screens.OfType<T>().Single();
         }
 
+        /// <summary>
+        /// The level being played, if any.
+        /// </summary>
+        public Puzzle Puzzle
+        {
+            get { return Screens.OfType<Puzzle>().SingleOrDefault(); }
+        }
+
+        /// <summary>
+        /// Opens a level as the level select does, and waits until the ship can move.
+        /// </summary>
+        public IEnumerable<object> OpenLevel(int index)
+        {
+            OptionsMenuScreen.levelIndex = index - 1;
+            LoadingScreen.Load(Manager, true, null, new Puzzle());
+            yield return Shown<Puzzle>();
+            yield return PlayerCanMove();
+        }
+
+        /// <summary>
+        /// The ship takes no input until the level clock reaches one second.
+        /// </summary>
+        public Func<bool> PlayerCanMove()
+        {
+            return () => Field<HUD>(Puzzle, "Hud").TimeTaken.TotalSeconds >= 1.1;
+        }
+
+        /// <summary>
+        /// Loads a level written out here into the running Puzzle, as LoadNextLevel does once it
+        /// has found a level file, and waits until the ship can move.
+        /// </summary>
+        public IEnumerable<object> LoadLevel(int index, params string[] rows)
+        {
+            string path = Path.Combine(SaveFolder, "level.txt");
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllLines(path, rows);
+
+            Puzzle puzzle = Puzzle;
+            Level level = new Level(Field<Microsoft.Xna.Framework.Content.ContentManager>(puzzle, "content"), path, puzzle);
+            SetField(puzzle, "levelIndex", index);
+            SetField(puzzle, "level", level);
+            Call(puzzle, "LoadTiles", path);
+            level.levelnumber = index;
+            yield return PlayerCanMove();
+        }
+
         #endregion
+
+        /// <summary>
+        /// Calls a private method of one of the game's objects.
+        /// </summary>
+        public static object Call(object target, string name, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
 
         /// <summary>
         /// Reads a private field of one of the game's objects.
