@@ -41,7 +41,8 @@ namespace SYBETRO
         {
             get
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                                                              Environment.SpecialFolderOption.Create),
                                     "SYBETRO", "SaveData.xml");
             }
         }

@@ -156,7 +156,7 @@ namespace SYBETRO
             else if (Current_Trap == 3)
             {
                 Trap_Colour = Color.White;
-                LastTrapType = 5;
+                LastTrapType = 3;
             }
             else if (Current_Trap == 4)
             {

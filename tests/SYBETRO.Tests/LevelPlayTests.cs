@@ -148,5 +148,225 @@ namespace SYBETRO.Tests
 
             List<string> Tutorial(Puzzle puzzle) => puzzle.tutorialtext;
         }
+
+        [Fact]
+        public void ReachingTheExitLoadsTheNextLevelAndLevel80EndsInTheCredits()
+        {
+            GameRun.Play(Steps);
+
+            IEnumerable<object> Steps(GameRun run)
+            {
+                foreach (object step in run.OpenLevel(79)) yield return step;
+                Puzzle puzzle = run.Puzzle;
+                puzzle.player.position = puzzle.exit.position;
+                yield return (Func<bool>)(() => GameRun.Field<int>(puzzle, "levelIndex") == 80);
+                Assert.True(SaveLoad.gameData.GetCompletionTime(79) > TimeSpan.Zero);
+                Assert.Equal(80, OptionsMenuScreen.levelIndex);
+
+                yield return run.PlayerCanMove();
+                puzzle.player.position = puzzle.exit.position;
+                yield return run.Shown<CreditsScreen>();
+                Assert.True(SaveLoad.gameData.GetCompletionTime(80) > TimeSpan.Zero);
+            }
+        }
+
+        [Fact]
+        public void ADeathTrapOrAnEnemyKillsTheShipAndTheRetryMenuRetriesOrQuits()
+        {
+            GameRun.Play(Steps);
+
+            IEnumerable<object> Steps(GameRun run)
+            {
+                // Level 4 starts with a death trap on the ship's row.
+                foreach (object step in run.OpenLevel(4)) yield return step;
+                Puzzle puzzle = run.Puzzle;
+                Vector2 start = puzzle.player.position;
+                run.Pad("pad 1 LX=1");
+                yield return run.Shown<RetryMenuScreen>();
+                run.Pad("pad 1 LX=0");
+                Assert.False(puzzle.player.alive);
+                Assert.Contains(puzzle.particleSystem, p => p.IsActive);
+                Assert.Equal("explosion", GameRun.Field<Microsoft.Xna.Framework.Audio.Cue>(puzzle, "explosioncue").Name);
+
+                // Retry reloads the level.
+                foreach (object step in run.Press("A")) yield return step;
+                yield return (Func<bool>)(() => run.Top is Puzzle && puzzle.player.alive);
+                Assert.Equal(start, puzzle.player.position);
+                Assert.Equal(4, GameRun.Field<int>(puzzle, "levelIndex"));
+
+                // An enemy kills the ship the same way; Quit asks first, then goes to the menu.
+                foreach (object step in run.LoadLevel(9,
+                    "#####",
+                    "#PD.#",
+                    "#####")) yield return step;
+                run.Pad("pad 1 LX=1");
+                yield return run.Shown<RetryMenuScreen>();
+                run.Pad("pad 1 LX=0");
+                Assert.False(puzzle.player.alive);
+                foreach (object step in run.Press("Down")) yield return step;
+                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Shown<MessageBoxScreen>();
+                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Shown<MainMenuScreen>();
+            }
+        }
+
+        [Fact]
+        public void SlowNoSonarInverseAndTeleportTrapsActOnTheShip()
+        {
+            GameRun.Play(Steps);
+
+            IEnumerable<object> Steps(GameRun run)
+            {
+                // Level 4 ends with a no-sonar trap; the teleport below must still pair up.
+                foreach (object step in run.OpenLevel(4)) yield return step;
+                foreach (object step in run.LoadLevel(9,
+                    "###########",
+                    "#5.......P#",
+                    "#.2.3.4.6.#",
+                    "###########")) yield return step;
+                Puzzle puzzle = run.Puzzle;
+                Player player = puzzle.player;
+                Func<char, Vector2> at = c => puzzle.traps.Single(t => t.Current_Trap == "123456".IndexOf(c) + 1).position;
+
+                player.position = at('2');
+                yield return 2;
+                Assert.Equal(new Vector2(2, -2), player.speed);
+                player.position = at('2') + new Vector2(0, -64);
+                yield return 2;
+                Assert.Equal(new Vector2(4, -4), player.speed);
+
+                player.position = at('3');
+                yield return 2;
+                Assert.False(player.canfire);
+                foreach (object step in run.Press("RT")) yield return step;
+                Assert.False(player.sonar.alive);
+
+                player.position = at('4');
+                yield return 2;
+                Assert.True(player.inverse);
+                player.position = at('4') + new Vector2(0, -64);
+                float x = player.position.X;
+                run.Pad("pad 1 LX=1");
+                yield return 10;
+                run.Pad("pad 1 LX=0");
+                yield return run.Drawn(2);
+                Assert.True(player.position.X < x);
+
+                player.position = at('6');
+                yield return 2;
+                Assert.Equal(at('5'), player.position);
+            }
+        }
+
+        [Fact]
+        public void APowerUpChangesTheHudColourAndTheNextLeftTriggerPulse()
+        {
+            GameRun.Play(Steps);
+
+            IEnumerable<object> Steps(GameRun run)
+            {
+                foreach (object step in run.OpenLevel(9)) yield return step;
+                foreach (object step in run.LoadLevel(9,
+                    "#######",
+                    "#P.^..#",
+                    "#######")) yield return step;
+                Puzzle puzzle = run.Puzzle;
+                Assert.Equal(Color.Red, puzzle.powerUps[0].PowerUp_Colour);
+
+                run.Pad("pad 1 LX=1");
+                yield return (Func<bool>)(() => !puzzle.powerUps[0].alive);
+                run.Pad("pad 1 LX=0");
+                Assert.Equal(1, puzzle.player.powerUp);
+                yield return run.Drawn(1);
+                Assert.Equal(Color.Red, GameRun.Field<Color>(GameRun.Field<HUD>(puzzle, "Hud"), "powerUpType"));
+
+                foreach (object step in run.Press("LT")) yield return step;
+                Assert.True(puzzle.player.sonar.deathSonar);
+                Assert.Equal(Color.Red, puzzle.player.sonar.sonar_Colour);
+                Assert.Equal(0, puzzle.player.powerUp);
+                yield return run.Drawn(1);
+                Assert.Equal(Color.Gray, GameRun.Field<Color>(GameRun.Field<HUD>(puzzle, "Hud"), "powerUpType"));
+            }
+        }
+
+        [Fact]
+        public void StartPausesWithResumeRetryAndQuitAndLosingPadOnePauses()
+        {
+            GameRun.Play(Steps);
+
+            IEnumerable<object> Steps(GameRun run)
+            {
+                foreach (object step in run.OpenLevel(1)) yield return step;
+                Puzzle puzzle = run.Puzzle;
+
+                foreach (object step in run.Press("Start")) yield return step;
+                yield return run.Shown<PauseMenuScreen>();
+                Assert.True(GameRun.Field<bool>(puzzle, "paused"));
+                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Shown<Puzzle>();
+                yield return run.Drawn(2);
+                Assert.False(GameRun.Field<bool>(puzzle, "paused"));
+
+                // Retry starts the level again.
+                yield return 30;
+                TimeSpan played = GameRun.Field<HUD>(puzzle, "Hud").TimeTaken;
+                foreach (object step in run.Press("Start")) yield return step;
+                yield return run.Shown<PauseMenuScreen>();
+                foreach (object step in run.Press("Down")) yield return step;
+                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Shown<Puzzle>();
+                Assert.True(GameRun.Field<HUD>(puzzle, "Hud").TimeTaken < played);
+
+                // A pad that goes away opens the pause menu.
+                yield return run.PlayerCanMove();
+                run.Pad("disconnect 1");
+                yield return run.Shown<PauseMenuScreen>();
+                run.Pad("connect 1");
+                yield return (Func<bool>)(() => Microsoft.Xna.Framework.Input.GamePad.GetState(PlayerIndex.One).IsConnected);
+
+                // Quit asks first, then goes to the main menu.
+                foreach (object step in run.Press("Down")) yield return step;
+                foreach (object step in run.Press("Down")) yield return step;
+                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Shown<MessageBoxScreen>();
+                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Shown<MainMenuScreen>();
+            }
+        }
+
+        [Fact]
+        public void StartOnASecondPadBringsInTheHelperWhoLeavesWhenItsPadGoes()
+        {
+            GameRun.Play(Steps);
+
+            IEnumerable<object> Steps(GameRun run)
+            {
+                foreach (object step in run.OpenLevel(1)) yield return step;
+                Puzzle puzzle = run.Puzzle;
+                run.Pad("connect 2");
+                yield return (Func<bool>)(() => Microsoft.Xna.Framework.Input.GamePad.GetState(PlayerIndex.Two).IsConnected);
+                foreach (object step in run.Press("Start", 2)) yield return step;
+                Helper helper = GameRun.Field<Helper>(puzzle, "helper");
+                yield return (Func<bool>)(() => helper.connected);
+                Assert.True(helper.alive);
+                Assert.Equal("helper", GameRun.Field<Microsoft.Xna.Framework.Audio.Cue>(puzzle, "helpercue").Name);
+
+                // Three super pulses, then no more.
+                for (int shot = 0; shot < 4; shot++)
+                {
+                    foreach (object step in run.Press("RT", 2)) yield return step;
+                    if (shot < 3)
+                        Assert.True(helper.sonar.alive && helper.sonar.powerUp);
+                    yield return (Func<bool>)(() => !helper.sonar.alive);
+                }
+                Assert.Equal(0, helper.sonar_Counter);
+                Assert.False(helper.canfire);
+
+                run.Pad("disconnect 2");
+                yield return (Func<bool>)(() => !helper.connected);
+                Assert.Equal("helperdisconnect", GameRun.Field<Microsoft.Xna.Framework.Audio.Cue>(puzzle, "helpercue").Name);
+            }
+        }
     }
 }
