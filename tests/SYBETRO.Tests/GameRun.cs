@@ -59,7 +59,7 @@ namespace SYBETRO.Tests
 
             GameRun run = new GameRun();
             run.script = steps(run).GetEnumerator();
-            run.SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "sybetro-tests", Guid.NewGuid().ToString("N"));
+            run.SaveFolder = saveFolder ?? NewSaveFolder();
             runner.Next = run;
 
             if (!run.done.Wait(TimeSpan.FromMinutes(5)))
@@ -72,6 +72,14 @@ namespace SYBETRO.Tests
         }
 
         public string SaveFolder;
+
+        /// <summary>
+        /// A new, empty folder for the save data.
+        /// </summary>
+        public static string NewSaveFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), "sybetro-tests", Guid.NewGuid().ToString("N"));
+        }
 
         static void StartGame()
         {
