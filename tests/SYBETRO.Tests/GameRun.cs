@@ -19,8 +19,8 @@ namespace SYBETRO.Tests
     /// game serves every test (a second game in one process crashes in the GL driver): each
     /// script starts, as the game does, on the background and the main menu, with a fresh save in
     /// its own folder and pad one connected through the stand-in gamepad. A script yields an int
-    /// to wait that many frames, or a Func&lt;bool&gt; to wait until it holds; it runs from the
-    /// game's own Update, after the screens have updated.
+    /// to wait that many frames, a Func&lt;bool&gt; to wait until it holds, or a run of steps to
+    /// play in its place; it runs from the game's own Update, after the screens have updated.
     /// </summary>
     sealed class GameRun
     {
@@ -30,7 +30,7 @@ namespace SYBETRO.Tests
         static Runner runner;
         static Exception gameFailure;
 
-        IEnumerator<object> script;
+        readonly Stack<IEnumerator<object>> script = new Stack<IEnumerator<object>>();
         int waitFrames;
         Func<bool> waitUntil;
         int waitLimit;
@@ -58,7 +58,7 @@ namespace SYBETRO.Tests
                 throw new InvalidOperationException("The game has stopped.", gameFailure);
 
             GameRun run = new GameRun();
-            run.script = steps(run).GetEnumerator();
+            run.script.Push(steps(run).GetEnumerator());
             run.SaveFolder = saveFolder ?? NewSaveFolder();
             runner.Next = run;
 
@@ -162,16 +162,24 @@ namespace SYBETRO.Tests
                     return true;
                 }
 
-                if (!script.MoveNext())
+                // A step may yield a run of steps of its own, which is played in its place.
+                while (!script.Peek().MoveNext())
                 {
-                    ScriptDone = true;
-                    return false;
+                    script.Pop();
+                    if (script.Count == 0)
+                    {
+                        ScriptDone = true;
+                        return false;
+                    }
                 }
-                if (script.Current is int)
-                    waitFrames = (int)script.Current;
-                else if (script.Current is Func<bool>)
+                object current = script.Peek().Current;
+                if (current is IEnumerable<object>)
+                    script.Push(((IEnumerable<object>)current).GetEnumerator());
+                else if (current is int)
+                    waitFrames = (int)current;
+                else
                 {
-                    waitUntil = (Func<bool>)script.Current;
+                    waitUntil = (Func<bool>)current;
                     waitLimit = 60 * 20;
                 }
                 return true;
@@ -262,6 +270,18 @@ namespace SYBETRO.Tests
             yield return Drawn(2);
             Pad("pad " + pad + " " + controls.Replace(" ", "=0 ") + "=0");
             yield return Drawn(2);
+        }
+
+        /// <summary>
+        /// Selects the highlighted Quit entry, accepts the box that asks to confirm, and waits
+        /// for the main menu.
+        /// </summary>
+        public IEnumerable<object> Quit()
+        {
+            yield return Press("A");
+            yield return Shown<MessageBoxScreen>();
+            yield return Press("A");
+            yield return Shown<MainMenuScreen>();
         }
 
         /// <summary>
@@ -356,10 +376,10 @@ namespace SYBETRO.Tests
         }
 
         /// <summary>
-        /// Loads a level written out here into the running Puzzle, as LoadNextLevel does once it
-        /// has found a level file, and waits until the ship can move.
+        /// Loads a level written out here into the running Puzzle at once, as LoadNextLevel does
+        /// once it has found a level file; the step returned waits until the ship can move.
         /// </summary>
-        public IEnumerable<object> LoadLevel(int index, params string[] rows)
+        public Func<bool> LoadLevel(int index, params string[] rows)
         {
             string path = Path.Combine(SaveFolder, "level.txt");
             Directory.CreateDirectory(SaveFolder);
@@ -371,7 +391,7 @@ namespace SYBETRO.Tests
             SetField(puzzle, "level", level);
             Call(puzzle, "LoadTiles", path);
             level.levelnumber = index;
-            yield return PlayerCanMove();
+            return PlayerCanMove();
         }
 
         #endregion

@@ -21,9 +21,9 @@ namespace SYBETRO.Tests
             IEnumerable<object> Steps(GameRun run)
             {
                 yield return run.Shown<MainMenuScreen>();
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return run.Shown<ChooseLevel>();
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return run.Shown<Puzzle>();
                 Assert.Equal(0, GameRun.Field<int>(run.Puzzle, "levelIndex"));
                 yield return run.PlayerCanMove();
@@ -51,17 +51,17 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(1)) yield return step;
-                foreach (object step in run.LoadLevel(1,
+                yield return run.OpenLevel(1);
+                yield return run.LoadLevel(1,
                     "#######",
                     "#.....#",
                     "#..PX.#",
                     "#.....#",
-                    "#######")) yield return step;
+                    "#######");
                 Puzzle puzzle = run.Puzzle;
                 Assert.Equal(0, puzzle.exit.fade);
 
-                foreach (object step in run.Press("RT")) yield return step;
+                yield return run.Press("RT");
                 Assert.True(puzzle.player.sonar.alive);
                 Assert.Equal("player", puzzle.player.sonar.Owner);
                 yield return 35;
@@ -74,7 +74,7 @@ namespace SYBETRO.Tests
                 Assert.Contains(bloom, run.Game1.Components);
 
                 // The lit walls around the ship are on screen.
-                foreach (object step in run.CaptureFrame()) yield return step;
+                yield return run.CaptureFrame();
                 Vector2 ship = puzzle.player.position - puzzle.cameraPositionAxis;
                 Assert.True(run.BrightPixels(new Rectangle((int)ship.X - 160, (int)ship.Y - 160, 320, 320)) > 1000);
             }
@@ -87,7 +87,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(2)) yield return step;
+                yield return run.OpenLevel(2);
                 yield return 90;
                 HUD hud = GameRun.Field<HUD>(run.Puzzle, "Hud");
                 Assert.True(hud.TimeTaken.TotalSeconds > 2);
@@ -96,7 +96,7 @@ namespace SYBETRO.Tests
                 Assert.InRange(GameRun.Field<float>(hud, "_DisplayFPS"), 1, 61);
 
                 // Time, level, power-up and frame rate stand in the bar at the top.
-                foreach (object step in run.CaptureFrame()) yield return step;
+                yield return run.CaptureFrame();
                 foreach (int x in new[] { 100, 250, 400, 600 })
                     Assert.True(run.BrightPixels(new Rectangle(x, 30, 100, 24)) > 20, "nothing drawn at " + x);
             }
@@ -109,7 +109,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(3)) yield return step;
+                yield return run.OpenLevel(3);
 
                 // The placeholder tracks last two seconds each.
                 List<string> played = new List<string>();
@@ -132,17 +132,17 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(0)) yield return step;
+                yield return run.OpenLevel(0);
                 Puzzle puzzle = run.Puzzle;
                 Assert.Equal(Tutorial(puzzle)[0], SYBETRO.TutorialStrings.Tutorial.L01Welcome);
                 Vector2 hint = puzzle.textposition[0] - puzzle.cameraPositionAxis;
                 Rectangle area = new Rectangle((int)hint.X - 300, (int)hint.Y - 10, 600, 40);
 
-                foreach (object step in run.CaptureFrame()) yield return step;
+                yield return run.CaptureFrame();
                 Assert.True(run.BrightPixels(area) > 100);
 
                 OptionsMenuScreen.viewtutorial = false;
-                foreach (object step in run.CaptureFrame()) yield return step;
+                yield return run.CaptureFrame();
                 Assert.True(run.BrightPixels(area) < 10);
             }
 
@@ -156,7 +156,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(79)) yield return step;
+                yield return run.OpenLevel(79);
                 Puzzle puzzle = run.Puzzle;
                 puzzle.player.position = puzzle.exit.position;
                 yield return (Func<bool>)(() => GameRun.Field<int>(puzzle, "levelIndex") == 80);
@@ -178,7 +178,7 @@ namespace SYBETRO.Tests
             IEnumerable<object> Steps(GameRun run)
             {
                 // Level 4 starts with a death trap on the ship's row.
-                foreach (object step in run.OpenLevel(4)) yield return step;
+                yield return run.OpenLevel(4);
                 Puzzle puzzle = run.Puzzle;
                 Vector2 start = puzzle.player.position;
                 run.Pad("pad 1 LX=1");
@@ -189,25 +189,22 @@ namespace SYBETRO.Tests
                 Assert.Equal("explosion", GameRun.Field<Microsoft.Xna.Framework.Audio.Cue>(puzzle, "explosioncue").Name);
 
                 // Retry reloads the level.
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return (Func<bool>)(() => run.Top is Puzzle && puzzle.player.alive);
                 Assert.Equal(start, puzzle.player.position);
                 Assert.Equal(4, GameRun.Field<int>(puzzle, "levelIndex"));
 
                 // An enemy kills the ship the same way; Quit asks first, then goes to the menu.
-                foreach (object step in run.LoadLevel(9,
+                yield return run.LoadLevel(9,
                     "#####",
                     "#PD.#",
-                    "#####")) yield return step;
+                    "#####");
                 run.Pad("pad 1 LX=1");
                 yield return run.Shown<RetryMenuScreen>();
                 run.Pad("pad 1 LX=0");
                 Assert.False(puzzle.player.alive);
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
-                yield return run.Shown<MessageBoxScreen>();
-                foreach (object step in run.Press("A")) yield return step;
-                yield return run.Shown<MainMenuScreen>();
+                yield return run.Press("Down");
+                yield return run.Quit();
             }
         }
 
@@ -219,12 +216,12 @@ namespace SYBETRO.Tests
             IEnumerable<object> Steps(GameRun run)
             {
                 // Level 4 ends with a no-sonar trap; the teleport below must still pair up.
-                foreach (object step in run.OpenLevel(4)) yield return step;
-                foreach (object step in run.LoadLevel(9,
+                yield return run.OpenLevel(4);
+                yield return run.LoadLevel(9,
                     "###########",
                     "#5.......P#",
                     "#.2.3.4.6.#",
-                    "###########")) yield return step;
+                    "###########");
                 Puzzle puzzle = run.Puzzle;
                 Player player = puzzle.player;
                 Func<char, Vector2> at = c => puzzle.traps.Single(t => t.Current_Trap == "123456".IndexOf(c) + 1).position;
@@ -239,7 +236,7 @@ namespace SYBETRO.Tests
                 player.position = at('3');
                 yield return 2;
                 Assert.False(player.canfire);
-                foreach (object step in run.Press("RT")) yield return step;
+                yield return run.Press("RT");
                 Assert.False(player.sonar.alive);
 
                 player.position = at('4');
@@ -266,11 +263,11 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(9)) yield return step;
-                foreach (object step in run.LoadLevel(9,
+                yield return run.OpenLevel(9);
+                yield return run.LoadLevel(9,
                     "#######",
                     "#P.^..#",
-                    "#######")) yield return step;
+                    "#######");
                 Puzzle puzzle = run.Puzzle;
                 Assert.Equal(Color.Red, puzzle.powerUps[0].PowerUp_Colour);
 
@@ -281,7 +278,7 @@ namespace SYBETRO.Tests
                 yield return run.Drawn(1);
                 Assert.Equal(Color.Red, GameRun.Field<Color>(GameRun.Field<HUD>(puzzle, "Hud"), "powerUpType"));
 
-                foreach (object step in run.Press("LT")) yield return step;
+                yield return run.Press("LT");
                 Assert.True(puzzle.player.sonar.deathSonar);
                 Assert.Equal(Color.Red, puzzle.player.sonar.sonar_Colour);
                 Assert.Equal(0, puzzle.player.powerUp);
@@ -297,13 +294,13 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(1)) yield return step;
+                yield return run.OpenLevel(1);
                 Puzzle puzzle = run.Puzzle;
 
-                foreach (object step in run.Press("Start")) yield return step;
+                yield return run.Press("Start");
                 yield return run.Shown<PauseMenuScreen>();
                 Assert.True(GameRun.Field<bool>(puzzle, "paused"));
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return run.Shown<Puzzle>();
                 yield return run.Drawn(2);
                 Assert.False(GameRun.Field<bool>(puzzle, "paused"));
@@ -311,10 +308,10 @@ namespace SYBETRO.Tests
                 // Retry starts the level again.
                 yield return 30;
                 TimeSpan played = GameRun.Field<HUD>(puzzle, "Hud").TimeTaken;
-                foreach (object step in run.Press("Start")) yield return step;
+                yield return run.Press("Start");
                 yield return run.Shown<PauseMenuScreen>();
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("Down");
+                yield return run.Press("A");
                 yield return run.Shown<Puzzle>();
                 Assert.True(GameRun.Field<HUD>(puzzle, "Hud").TimeTaken < played);
 
@@ -326,12 +323,9 @@ namespace SYBETRO.Tests
                 yield return (Func<bool>)(() => Microsoft.Xna.Framework.Input.GamePad.GetState(PlayerIndex.One).IsConnected);
 
                 // Quit asks first, then goes to the main menu.
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
-                yield return run.Shown<MessageBoxScreen>();
-                foreach (object step in run.Press("A")) yield return step;
-                yield return run.Shown<MainMenuScreen>();
+                yield return run.Press("Down");
+                yield return run.Press("Down");
+                yield return run.Quit();
             }
         }
 
@@ -342,11 +336,11 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(1)) yield return step;
+                yield return run.OpenLevel(1);
                 Puzzle puzzle = run.Puzzle;
                 run.Pad("connect 2");
                 yield return (Func<bool>)(() => Microsoft.Xna.Framework.Input.GamePad.GetState(PlayerIndex.Two).IsConnected);
-                foreach (object step in run.Press("Start", 2)) yield return step;
+                yield return run.Press("Start", 2);
                 Helper helper = GameRun.Field<Helper>(puzzle, "helper");
                 yield return (Func<bool>)(() => helper.connected);
                 Assert.True(helper.alive);
@@ -355,7 +349,7 @@ namespace SYBETRO.Tests
                 // Three super pulses, then no more.
                 for (int shot = 0; shot < 4; shot++)
                 {
-                    foreach (object step in run.Press("RT", 2)) yield return step;
+                    yield return run.Press("RT", 2);
                     if (shot < 3)
                         Assert.True(helper.sonar.alive && helper.sonar.powerUp);
                     yield return (Func<bool>)(() => !helper.sonar.alive);

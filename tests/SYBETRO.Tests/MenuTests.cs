@@ -26,8 +26,8 @@ namespace SYBETRO.Tests
                 MainMenuScreen menu = run.Screen<MainMenuScreen>();
                 Assert.Equal(new[] { "Play", "Challenges", "Tutorial", "Options", "Exit" }, Entries(menu));
 
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("Down")) yield return step;
+                yield return run.Press("Down");
+                yield return run.Press("Down");
                 Assert.Equal(2, GameRun.Field<int>(menu, "selectedEntry"));
                 run.Pad("pad 1 LY=1");
                 yield return 4;
@@ -35,8 +35,8 @@ namespace SYBETRO.Tests
                 yield return 4;
                 Assert.Equal(1, GameRun.Field<int>(menu, "selectedEntry"));
                 // Up from the top wraps to Exit.
-                foreach (object step in run.Press("Up")) yield return step;
-                foreach (object step in run.Press("Up")) yield return step;
+                yield return run.Press("Up");
+                yield return run.Press("Up");
                 Assert.Equal(4, GameRun.Field<int>(menu, "selectedEntry"));
             }
         }
@@ -50,11 +50,11 @@ namespace SYBETRO.Tests
             IEnumerable<object> Steps(GameRun run)
             {
                 yield return run.Shown<MainMenuScreen>();
-                foreach (object step in run.Press("B")) yield return step;
+                yield return run.Press("B");
                 yield return run.Shown<MessageBoxScreen>();
                 Assert.Contains("exit the game", GameRun.Field<string>(run.Top, "message"));
 
-                foreach (object step in run.Press("B")) yield return step;
+                yield return run.Press("B");
                 yield return (System.Func<bool>)(() => run.Screens.Length == 2);
                 Assert.IsType<MainMenuScreen>(run.Top);
             }
@@ -70,10 +70,10 @@ namespace SYBETRO.Tests
             IEnumerable<object> Steps(GameRun run)
             {
                 yield return run.Shown<MainMenuScreen>();
-                foreach (object step in run.Press("Up")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("Up");
+                yield return run.Press("A");
                 yield return run.Shown<MessageBoxScreen>();
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return 120;
             }
         }
@@ -87,30 +87,30 @@ namespace SYBETRO.Tests
             {
                 yield return run.Shown<MainMenuScreen>();
                 for (int i = 0; i < 3; i++)
-                    foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
+                    yield return run.Press("Down");
+                yield return run.Press("A");
                 yield return run.Shown<OptionsMenuScreen>();
                 OptionsMenuScreen options = run.Screen<OptionsMenuScreen>();
                 Assert.Equal("View Tutorial: View", Entries(options)[0]);
 
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 Assert.Equal("View Tutorial: Off", Entries(options)[0]);
                 Assert.False(OptionsMenuScreen.viewtutorial);
 
                 // Back returns to the main menu.
                 for (int i = 0; i < 3; i++)
-                    foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
+                    yield return run.Press("Down");
+                yield return run.Press("A");
                 yield return run.Shown<MainMenuScreen>();
 
                 // The highlight is still on Options. View Controller opens the controller screen,
                 // and B leaves it for the main menu.
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return run.Shown<OptionsMenuScreen>();
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("Down");
+                yield return run.Press("A");
                 yield return run.Shown<ControllerMenuScreen>();
-                foreach (object step in run.Press("B")) yield return step;
+                yield return run.Press("B");
                 yield return run.Shown<MainMenuScreen>();
             }
         }
@@ -123,25 +123,25 @@ namespace SYBETRO.Tests
             IEnumerable<object> Steps(GameRun run)
             {
                 yield return run.Shown<MainMenuScreen>();
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("Down");
+                yield return run.Press("Down");
+                yield return run.Press("A");
                 yield return (System.Func<bool>)(() => run.Top is LoadingScreen);
                 yield return run.Shown<TutorialMenuScreen>();
                 TutorialMenuScreen tutorial = run.Screen<TutorialMenuScreen>();
                 Texture2D first = GameRun.Field<Texture2D>(tutorial, "tutorial");
                 Assert.EndsWith("instruction1", first.Name.Replace('\\', '/'));
 
-                foreach (object step in run.Press("LB")) yield return step;
+                yield return run.Press("LB");
                 Assert.Equal(1, GameRun.Field<int>(tutorial, "slideNumber"));
                 for (int i = 0; i < 9; i++)
-                    foreach (object step in run.Press("RB")) yield return step;
+                    yield return run.Press("RB");
                 Assert.Equal(8, GameRun.Field<int>(tutorial, "slideNumber"));
                 Assert.EndsWith("instruction8", GameRun.Field<Texture2D>(tutorial, "tutorial").Name);
-                foreach (object step in run.Press("LB")) yield return step;
+                yield return run.Press("LB");
                 Assert.Equal(7, GameRun.Field<int>(tutorial, "slideNumber"));
 
-                foreach (object step in run.Press("B")) yield return step;
+                yield return run.Press("B");
                 yield return run.Shown<MainMenuScreen>();
             }
         }

@@ -156,18 +156,18 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(9)) yield return step;
+                yield return run.OpenLevel(9);
                 NotSupportedException badCharacter = Assert.Throws<NotSupportedException>(() => Load(run, "####", "#PZ#", "####"));
                 Assert.Contains("'Z' at position 2, 1", badCharacter.Message);
                 Exception ragged = Assert.Throws<Exception>(() => Load(run, "#####", "#PX#", "#####"));
                 Assert.Contains("line 2", ragged.Message);
 
                 // A pad read before its landing still sends the ship to that landing.
-                foreach (object step in run.LoadLevel(9,
+                yield return run.LoadLevel(9,
                     "########",
                     "#6...P.#",
                     "#....5X#",
-                    "########")) yield return step;
+                    "########");
                 Puzzle puzzle = run.Puzzle;
                 Assert.Equal(new[] { 5, 6 }, puzzle.traps.Select(t => t.Current_Trap));
                 puzzle.player.position = puzzle.traps[1].position;

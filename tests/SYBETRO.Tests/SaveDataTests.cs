@@ -32,7 +32,7 @@ namespace SYBETRO.Tests
             IEnumerable<object> Steps(GameRun run)
             {
                 yield return run.Shown<MainMenuScreen>();
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return run.Shown<ChooseLevel>();
                 ChooseLevel select = run.Screen<ChooseLevel>();
                 LevelWindows[] windows = GameRun.Field<LevelWindows[]>(select, "levelWindows");
@@ -40,18 +40,18 @@ namespace SYBETRO.Tests
                 Assert.Equal(new[] { 0 }, Enumerable.Range(0, 80).Where(i => windows[i].unlocked));
                 Assert.True(windows[0].Selected);
 
-                foreach (object step in Push(run, select, "LX=1")) yield return step;
+                yield return Push(run, select, "LX=1");
                 Assert.Equal(1, GameRun.Field<int>(select, "currentIndex"));
                 Assert.True(windows[1].Selected && !windows[0].Selected);
 
                 // A on a locked window does nothing.
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return 10;
                 Assert.Same(select, run.Top);
 
                 // Left from the first window wraps to the last, and the view scrolls down to it.
-                foreach (object step in Push(run, select, "LX=-1")) yield return step;
-                foreach (object step in Push(run, select, "LX=-1")) yield return step;
+                yield return Push(run, select, "LX=-1");
+                yield return Push(run, select, "LX=-1");
                 Assert.Equal(79, GameRun.Field<int>(select, "currentIndex"));
                 yield return 2;
                 Vector2 camera = GameRun.Field<Vector2>(select, "cameraPositionAxis");
@@ -59,16 +59,16 @@ namespace SYBETRO.Tests
                 Assert.InRange(windows[79].Position.Y - camera.Y, 0, 720 - 150);
 
                 // Down from the bottom row goes to the top row's column, up goes back.
-                foreach (object step in Push(run, select, "LY=-1")) yield return step;
+                yield return Push(run, select, "LY=-1");
                 Assert.Equal(4, GameRun.Field<int>(select, "currentIndex"));
-                foreach (object step in Push(run, select, "LY=1")) yield return step;
+                yield return Push(run, select, "LY=1");
                 Assert.Equal(79, GameRun.Field<int>(select, "currentIndex"));
-                foreach (object step in Push(run, select, "LX=1")) yield return step;
+                yield return Push(run, select, "LX=1");
                 Assert.Equal(0, GameRun.Field<int>(select, "currentIndex"));
                 yield return 2;
                 Assert.Equal(0, GameRun.Field<Vector2>(select, "cameraPositionAxis").Y);
 
-                foreach (object step in run.Press("B")) yield return step;
+                yield return run.Press("B");
                 yield return run.Shown<MainMenuScreen>();
             }
         }
@@ -83,7 +83,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Finish(GameRun run)
             {
-                foreach (object step in run.OpenLevel(0)) yield return step;
+                yield return run.OpenLevel(0);
                 Puzzle puzzle = run.Puzzle;
                 run.Pad("pad 1 LX=1");
                 yield return (Func<bool>)(() => GameRun.Field<int>(puzzle, "levelIndex") == 1);
@@ -94,7 +94,7 @@ namespace SYBETRO.Tests
                 Assert.Equal("Alone in the Dark", GameRun.Field<string>(challenges, "noticeName"));
                 Assert.True(GameRun.Field<float>(challenges, "noticeTimer") > 0);
 
-                foreach (object step in QuitToLevelSelect(run)) yield return step;
+                yield return QuitToLevelSelect(run);
                 LevelWindows[] windows = GameRun.Field<LevelWindows[]>(run.Screen<ChooseLevel>(), "levelWindows");
                 Assert.True(windows[1].unlocked && !windows[2].unlocked);
                 time = windows[0].timeComplete;
@@ -104,7 +104,7 @@ namespace SYBETRO.Tests
             IEnumerable<object> Restarted(GameRun run)
             {
                 yield return run.Shown<MainMenuScreen>();
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("A");
                 yield return run.Shown<ChooseLevel>();
                 LevelWindows[] windows = GameRun.Field<LevelWindows[]>(run.Screen<ChooseLevel>(), "levelWindows");
                 Assert.True(windows[1].unlocked && !windows[2].unlocked);
@@ -115,14 +115,11 @@ namespace SYBETRO.Tests
 
         static IEnumerable<object> QuitToLevelSelect(GameRun run)
         {
-            foreach (object step in run.Press("Start")) yield return step;
+            yield return run.Press("Start");
             yield return run.Shown<PauseMenuScreen>();
-            foreach (object step in run.Press("Up")) yield return step;
-            foreach (object step in run.Press("A")) yield return step;
-            yield return run.Shown<MessageBoxScreen>();
-            foreach (object step in run.Press("A")) yield return step;
-            yield return run.Shown<MainMenuScreen>();
-            foreach (object step in run.Press("A")) yield return step;
+            yield return run.Press("Up");
+            yield return run.Quit();
+            yield return run.Press("A");
             yield return run.Shown<ChooseLevel>();
         }
 
@@ -133,25 +130,25 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in run.OpenLevel(1)) yield return step;
+                yield return run.OpenLevel(1);
                 Puzzle puzzle = run.Puzzle;
                 Challenges challenges = GameRun.Field<Challenges>(puzzle, "challenges");
                 challenges.sonarCounter = 99;
 
-                foreach (object step in run.Press("RT")) yield return step;
+                yield return run.Press("RT");
                 Assert.Equal(100, challenges.sonarCounter);
                 Assert.True(SaveLoad.gameData.unlocked[1]);
                 Assert.Equal("Light Up Life", GameRun.Field<string>(challenges, "noticeName"));
 
                 // The notice is drawn near the bottom of the screen, then goes.
-                foreach (object step in run.CaptureFrame()) yield return step;
+                yield return run.CaptureFrame();
                 Assert.True(run.BrightPixels(new Rectangle(400, 520, 480, 80)) > 100);
                 yield return (Func<bool>)(() => GameRun.Field<float>(challenges, "noticeTimer") <= 0);
 
                 // Passing 100 again shows nothing new.
                 yield return (Func<bool>)(() => !puzzle.player.sonar.alive);
                 challenges.sonarCounter = 99;
-                foreach (object step in run.Press("RT")) yield return step;
+                yield return run.Press("RT");
                 Assert.True(GameRun.Field<float>(challenges, "noticeTimer") <= 0);
             }
         }
@@ -169,8 +166,8 @@ namespace SYBETRO.Tests
                 save.Save();
 
                 yield return run.Shown<MainMenuScreen>();
-                foreach (object step in run.Press("Down")) yield return step;
-                foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("Down");
+                yield return run.Press("A");
                 yield return run.Shown<DisplayChallenges>();
                 DisplayChallenges screen = run.Screen<DisplayChallenges>();
                 ChallengeWin[] wins = GameRun.Field<ChallengeWin[]>(screen, "challengeWins");
@@ -179,12 +176,12 @@ namespace SYBETRO.Tests
                 Assert.Equal("Complete game with only 2 players", wins[8].achievementDiscription);
                 Assert.Equal(new[] { 3 }, Enumerable.Range(0, 12).Where(i => wins[i].unlocked));
 
-                foreach (object step in Push(run, screen, "LX=1")) yield return step;
+                yield return Push(run, screen, "LX=1");
                 Assert.True(wins[1].Selected && !wins[0].Selected);
-                foreach (object step in Push(run, screen, "LY=-1")) yield return step;
+                yield return Push(run, screen, "LY=-1");
                 Assert.True(wins[6].Selected);
 
-                foreach (object step in run.Press("B")) yield return step;
+                yield return run.Press("B");
                 yield return run.Shown<MainMenuScreen>();
             }
         }
@@ -196,7 +193,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                foreach (object step in OpenCredits(run)) yield return step;
+                yield return OpenCredits(run);
                 CreditsScreen credits = run.Screen<CreditsScreen>();
                 Vector2[] positions = GameRun.Field<Vector2[]>(credits, "creditPos");
                 float first = positions[0].Y;
@@ -212,8 +209,8 @@ namespace SYBETRO.Tests
                 yield return run.Shown<MainMenuScreen>();
 
                 // B leaves at once.
-                foreach (object step in OpenCredits(run)) yield return step;
-                foreach (object step in run.Press("B")) yield return step;
+                yield return OpenCredits(run);
+                yield return run.Press("B");
                 yield return run.Shown<MainMenuScreen>();
             }
         }
@@ -222,12 +219,12 @@ namespace SYBETRO.Tests
         {
             yield return run.Shown<MainMenuScreen>();
             for (int i = 0; i < 3; i++)
-                foreach (object step in run.Press("Down")) yield return step;
-            foreach (object step in run.Press("A")) yield return step;
+                yield return run.Press("Down");
+            yield return run.Press("A");
             yield return run.Shown<OptionsMenuScreen>();
-            foreach (object step in run.Press("Down")) yield return step;
-            foreach (object step in run.Press("Down")) yield return step;
-            foreach (object step in run.Press("A")) yield return step;
+            yield return run.Press("Down");
+            yield return run.Press("Down");
+            yield return run.Press("A");
             yield return run.Shown<CreditsScreen>();
         }
     }
