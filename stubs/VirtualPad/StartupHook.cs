@@ -16,7 +16,7 @@ using System.Threading;
 /// Settings: VIRTUALPAD_PADS is how many pads are connected at start (default 1); VIRTUALPAD_COMMANDS is
 /// the path of a FIFO or plain file of commands. Commands, one per line, case-insensitive:
 /// <c>connect N</c>, <c>disconnect N</c>, <c>pad N CONTROL=VALUE ...</c> and <c>wait MS</c>.
-/// Buttons (0 or 1): A B X Y Back Guide Start LS RS LB RB Up Down Left Right.
+/// Buttons (0 or 1): A B X Y Back Start LS RS LB RB Up Down Left Right.
 /// Sticks (-1..1, +Y is up): LX LY RX RY. Triggers (0..1): LT RT.
 /// </remarks>
 public unsafe class StartupHook
@@ -34,7 +34,7 @@ public unsafe class StartupHook
     /// <summary>The virtual button numbers, which SDL maps in SDL_GameControllerButton order.</summary>
     static readonly Dictionary<string, int> ButtonNumbers = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
     {
-        { "A", 0 }, { "B", 1 }, { "X", 2 }, { "Y", 3 }, { "Back", 4 }, { "Guide", 5 }, { "Start", 6 },
+        { "A", 0 }, { "B", 1 }, { "X", 2 }, { "Y", 3 }, { "Back", 4 }, { "Start", 6 },
         { "LS", 7 }, { "RS", 8 }, { "LB", 9 }, { "RB", 10 },
         { "Up", 11 }, { "Down", 12 }, { "Left", 13 }, { "Right", 14 },
     };
@@ -70,12 +70,8 @@ public unsafe class StartupHook
 
     #region SDL binding
 
-    [DllImport("libc.so.6", EntryPoint = "dlopen")] static extern IntPtr LibcDlOpen(string file, int mode);
-    [DllImport("libc.so.6", EntryPoint = "dlsym")] static extern IntPtr LibcDlSym(IntPtr handle, string name);
-    [DllImport("libdl.so.2", EntryPoint = "dlopen")] static extern IntPtr LibdlDlOpen(string file, int mode);
-    [DllImport("libdl.so.2", EntryPoint = "dlsym")] static extern IntPtr LibdlDlSym(IntPtr handle, string name);
-
-    static bool useLibdl;
+    [DllImport("libc.so.6")] static extern IntPtr dlopen(string file, int mode);
+    [DllImport("libc.so.6")] static extern IntPtr dlsym(IntPtr handle, string name);
 
     static delegate* unmanaged[Cdecl]<uint, uint> SDL_WasInit;
     static delegate* unmanaged[Cdecl]<IntPtr> SDL_GetError;
@@ -88,27 +84,14 @@ public unsafe class StartupHook
     static delegate* unmanaged[Cdecl]<int, IntPtr> SDL_JoystickOpen;
     static delegate* unmanaged[Cdecl]<IntPtr, void> SDL_JoystickClose;
     static delegate* unmanaged[Cdecl]<IntPtr, int> SDL_JoystickInstanceID;
-    static delegate* unmanaged[Cdecl]<int, IntPtr> SDL_JoystickFromInstanceID;
     static delegate* unmanaged[Cdecl]<IntPtr, int, short, int> SDL_JoystickSetVirtualAxis;
     static delegate* unmanaged[Cdecl]<IntPtr, int, byte, int> SDL_JoystickSetVirtualButton;
     static delegate* unmanaged[Cdecl]<int, IntPtr> SDL_GameControllerFromInstanceID;
 
-    /// <summary>dlopen from libc.so.6, or from libdl.so.2 on older C libraries.</summary>
-    static IntPtr DlOpen(string file, int mode)
-    {
-        if (!useLibdl)
-        {
-            try { return LibcDlOpen(file, mode); }
-            catch (DllNotFoundException) { useLibdl = true; }
-            catch (EntryPointNotFoundException) { useLibdl = true; }
-        }
-        return LibdlDlOpen(file, mode);
-    }
-
     /// <summary>Finds one SDL function, or throws if this SDL lacks it (virtual joysticks need 2.0.14).</summary>
     static IntPtr Symbol(IntPtr library, string name)
     {
-        IntPtr address = useLibdl ? LibdlDlSym(library, name) : LibcDlSym(library, name);
+        IntPtr address = dlsym(library, name);
         if (address == IntPtr.Zero)
             throw new EntryPointNotFoundException("SDL2 lacks " + name);
         return address;
@@ -122,7 +105,7 @@ public unsafe class StartupHook
     {
         if (SDL_WasInit != null)
             return true;
-        IntPtr library = DlOpen("libSDL2-2.0.so.0", RTLD_LAZY | RTLD_NOLOAD);
+        IntPtr library = dlopen("libSDL2-2.0.so.0", RTLD_LAZY | RTLD_NOLOAD);
         if (library == IntPtr.Zero)
             return false;
         SDL_GetError = (delegate* unmanaged[Cdecl]<IntPtr>)Symbol(library, "SDL_GetError");
@@ -135,7 +118,6 @@ public unsafe class StartupHook
         SDL_JoystickOpen = (delegate* unmanaged[Cdecl]<int, IntPtr>)Symbol(library, "SDL_JoystickOpen");
         SDL_JoystickClose = (delegate* unmanaged[Cdecl]<IntPtr, void>)Symbol(library, "SDL_JoystickClose");
         SDL_JoystickInstanceID = (delegate* unmanaged[Cdecl]<IntPtr, int>)Symbol(library, "SDL_JoystickInstanceID");
-        SDL_JoystickFromInstanceID = (delegate* unmanaged[Cdecl]<int, IntPtr>)Symbol(library, "SDL_JoystickFromInstanceID");
         SDL_JoystickSetVirtualAxis = (delegate* unmanaged[Cdecl]<IntPtr, int, short, int>)Symbol(library, "SDL_JoystickSetVirtualAxis");
         SDL_JoystickSetVirtualButton = (delegate* unmanaged[Cdecl]<IntPtr, int, byte, int>)Symbol(library, "SDL_JoystickSetVirtualButton");
         SDL_GameControllerFromInstanceID = (delegate* unmanaged[Cdecl]<int, IntPtr>)Symbol(library, "SDL_GameControllerFromInstanceID");
@@ -380,8 +362,6 @@ public unsafe class StartupHook
     /// <summary>Applies one checked command. Call with SDL's joystick lock held. Returns why it failed, or null.</summary>
     static string Apply(string keyword, int pad, List<Setting> settings)
     {
-        ForgetVanishedPads();
-
         if (keyword == "connect")
         {
             if (Handles[pad] != IntPtr.Zero)
@@ -424,19 +404,6 @@ public unsafe class StartupHook
                 return "SDL_JoystickSetVirtual" + (setting.IsAxis ? "Axis" : "Button") + " failed (" + LastError() + ")";
         }
         return null;
-    }
-
-    /// <summary>
-    /// Forgets pads whose joystick SDL no longer has open, as after the game quit SDL and started it
-    /// again (a second Game in one process). Their handles were freed by SDL, so they are not closed.
-    /// </summary>
-    static void ForgetVanishedPads()
-    {
-        for (int pad = 1; pad <= MaxPads; pad++)
-        {
-            if (Handles[pad] != IntPtr.Zero && SDL_JoystickFromInstanceID(InstanceIds[pad]) != Handles[pad])
-                Handles[pad] = IntPtr.Zero;
-        }
     }
 
     /// <summary>The current device index of a joystick instance, or -1.</summary>
