@@ -209,7 +209,7 @@ namespace SYBETRO
         private void DisplayFPS(SpriteBatch spriteBatch, Vector2 cameraPosition, GameTime gameTime)
         {
             // Frames drawn are counted over each second of game time, and the figure shown is the
-            // count for the last whole second.
+            // rate over the last whole second.
             _FPS += 1;
             _TotalTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
