@@ -1,6 +1,5 @@
 #region Using Statements
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 #endregion

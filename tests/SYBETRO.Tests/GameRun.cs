@@ -129,7 +129,7 @@ namespace SYBETRO.Tests
             for (int pad = 1; pad <= 4; pad++)
                 StartupHook.Execute("disconnect " + pad);
             Pad("connect 1");
-            waitUntil = () => GamePad.GetState(PlayerIndex.One).IsConnected;
+            waitUntil = Connected(PlayerIndex.One);
             waitLimit = 60 * 5;
         }
 
@@ -270,6 +270,24 @@ namespace SYBETRO.Tests
             yield return Drawn(2);
             Pad("pad " + pad + " " + controls.Replace(" ", "=0 ") + "=0");
             yield return Drawn(2);
+        }
+
+        /// <summary>
+        /// Waits until the game sees a pad connected.
+        /// </summary>
+        public Func<bool> Connected(PlayerIndex player)
+        {
+            return () => GamePad.GetState(player).IsConnected;
+        }
+
+        /// <summary>
+        /// Chooses Play on the main menu and waits for the level select.
+        /// </summary>
+        public IEnumerable<object> OpenLevelSelect()
+        {
+            yield return Shown<MainMenuScreen>();
+            yield return Press("A");
+            yield return Shown<ChooseLevel>();
         }
 
         /// <summary>

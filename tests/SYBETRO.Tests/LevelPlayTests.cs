@@ -20,9 +20,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                yield return run.Shown<MainMenuScreen>();
-                yield return run.Press("A");
-                yield return run.Shown<ChooseLevel>();
+                yield return run.OpenLevelSelect();
                 yield return run.Press("A");
                 yield return run.Shown<Puzzle>();
                 Assert.Equal(0, GameRun.Field<int>(run.Puzzle, "levelIndex"));
@@ -320,7 +318,7 @@ namespace SYBETRO.Tests
                 run.Pad("disconnect 1");
                 yield return run.Shown<PauseMenuScreen>();
                 run.Pad("connect 1");
-                yield return (Func<bool>)(() => Microsoft.Xna.Framework.Input.GamePad.GetState(PlayerIndex.One).IsConnected);
+                yield return run.Connected(PlayerIndex.One);
 
                 // Quit asks first, then goes to the main menu.
                 yield return run.Press("Down");
@@ -339,7 +337,7 @@ namespace SYBETRO.Tests
                 yield return run.OpenLevel(1);
                 Puzzle puzzle = run.Puzzle;
                 run.Pad("connect 2");
-                yield return (Func<bool>)(() => Microsoft.Xna.Framework.Input.GamePad.GetState(PlayerIndex.Two).IsConnected);
+                yield return run.Connected(PlayerIndex.Two);
                 yield return run.Press("Start", 2);
                 Helper helper = GameRun.Field<Helper>(puzzle, "helper");
                 yield return (Func<bool>)(() => helper.connected);

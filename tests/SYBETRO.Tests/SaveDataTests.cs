@@ -31,9 +31,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Steps(GameRun run)
             {
-                yield return run.Shown<MainMenuScreen>();
-                yield return run.Press("A");
-                yield return run.Shown<ChooseLevel>();
+                yield return run.OpenLevelSelect();
                 ChooseLevel select = run.Screen<ChooseLevel>();
                 LevelWindows[] windows = GameRun.Field<LevelWindows[]>(select, "levelWindows");
                 Assert.Equal(80, windows.Length);
@@ -103,9 +101,7 @@ namespace SYBETRO.Tests
 
             IEnumerable<object> Restarted(GameRun run)
             {
-                yield return run.Shown<MainMenuScreen>();
-                yield return run.Press("A");
-                yield return run.Shown<ChooseLevel>();
+                yield return run.OpenLevelSelect();
                 LevelWindows[] windows = GameRun.Field<LevelWindows[]>(run.Screen<ChooseLevel>(), "levelWindows");
                 Assert.True(windows[1].unlocked && !windows[2].unlocked);
                 Assert.Equal(time, windows[0].timeComplete);
@@ -119,8 +115,7 @@ namespace SYBETRO.Tests
             yield return run.Shown<PauseMenuScreen>();
             yield return run.Press("Up");
             yield return run.Quit();
-            yield return run.Press("A");
-            yield return run.Shown<ChooseLevel>();
+            yield return run.OpenLevelSelect();
         }
 
         [Fact]
