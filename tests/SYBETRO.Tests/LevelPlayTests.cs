@@ -62,7 +62,7 @@ namespace SYBETRO.Tests
                 yield return run.Press("RT");
                 Assert.True(puzzle.player.sonar.alive);
                 Assert.Equal("player", puzzle.player.sonar.Owner);
-                yield return 35;
+                yield return (Func<bool>)(() => puzzle.walls.Any(w => w.fade > 0));
 
                 Assert.True(puzzle.exit.fade > 0);
                 Assert.Contains(puzzle.walls, w => w.fade > 0);

@@ -10,8 +10,8 @@ written here directly, with the Python 3 standard library only:
     Sound Bank.xsb   one simple cue per name the game asks for
 
 All the sound is silence (placeholders); nothing loops. "track" and "track2"
-last 2 s, every effect 0.2 s. The layout follows the "XACT files as MonoGame
-3.8.3 reads them" section of the project's PLATFORM.md.
+last 2 s, every effect 0.2 s. The layout is the one MonoGame 3.8.3's XACT
+readers were seen to accept: the offsets and record sizes written below.
 
 Run from the repository root:
 
