@@ -296,7 +296,7 @@ namespace SYBETRO
                         isLit = true;
                     }
 
-                        if (player_sonar.deathSonar == true)
+                        if (player_sonar.deathSonar == true && Alive)
                         {
                             // Alive stays false from here on, so Update does nothing more and the
                             // counter rises once per enemy.
@@ -366,9 +366,9 @@ namespace SYBETRO
                 {
                     GoBack = true;
                 }
-                // An exact match only happens when the spawn X and the patrol amount leave the
-                // bound a whole number of steps away.
-                if (position.X == PatrolEndPostion.X)
+                // Reaching or passing the bound turns it back, also when the spawn X and the patrol
+                // amount leave the bound part of a step away.
+                if (position.X >= PatrolEndPostion.X)
                 {
                     GoBack = true;
                 }
@@ -382,7 +382,7 @@ namespace SYBETRO
                 {
                     GoBack = false;
                 }
-                if (position.X == PatrolStartPosition.X)
+                if (position.X <= PatrolStartPosition.X)
                 {
                     GoBack = false;
                 }
@@ -402,7 +402,7 @@ namespace SYBETRO
                 {
                     GoBack = true;
                 }
-                if (position.Y == PatrolEndPostion.Y)
+                if (position.Y >= PatrolEndPostion.Y)
                 {
                     GoBack = true;
                 }
@@ -416,7 +416,7 @@ namespace SYBETRO
                 {
                     GoBack = false;
                 }
-                if (position.Y == PatrolStartPosition.Y)
+                if (position.Y <= PatrolStartPosition.Y)
                 {
                     GoBack = false;
                 }
@@ -527,7 +527,7 @@ namespace SYBETRO
                 }
             }
             //else if there's wall to the bottom and on either side move down by 1
-            else if (WallToTheBottom == true && WallToTheLeft == true && WallToTheRight == true)
+            else if (WallToTheBottom == true && WallToTheLeft == true && WallToTheRight == true && CollisionDown(ref walls) == false)
             {
                 if (CollisionDown(ref walls) == false)
                 {

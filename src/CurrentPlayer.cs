@@ -23,12 +23,13 @@ namespace SYBETRO
         }
         public static void setPIndex(PlayerIndex value)
         {
+            PlayerIndex previousindex = currentindex;
             currentindex = value;
-            // If the new player index takes the helper's index, the helper moves to
-            // PlayerIndex.One.
+            // If the new player index takes the helper's index, the helper moves to the index
+            // the player left.
             if(currentindex == helperindex)
             {
-                helperindex = PlayerIndex.One;
+                helperindex = previousindex;
             }
         }
         public static PlayerIndex getHIndex()

@@ -199,10 +199,10 @@ namespace SYBETRO
         {
             get
             {
-                // localBounds is relative to the sprite's top-left corner, which is position minus
-                // origin.
-                int left = (int)Math.Round(position.X - origin.X) + localBounds.X;
-                int top = (int)Math.Round(position.Y - origin.Y) + localBounds.Y;
+                // localBounds is relative to the drawn sprite's top-left corner, which is position
+                // minus origin at the drawing scale.
+                int left = (int)Math.Round(position.X - origin.X * SCALE) + localBounds.X;
+                int top = (int)Math.Round(position.Y - origin.Y * SCALE) + localBounds.Y;
 
                 return new Rectangle(left, top, localBounds.Width, localBounds.Height);
             }

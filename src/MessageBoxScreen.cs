@@ -115,7 +115,7 @@ namespace SYBETRO
                                                           (int)textSize.Y + vPad * 2);
 
             // Fade the popup alpha during transitions.
-            Color gradientColor = new Color(255, 255, 255, 50);
+            Color gradientColor = new Color(255, 255, 255, 50 * TransitionAlpha / 255);
             Color textColor = new Color(255, 255, 255, (int)TransitionAlpha);
 
             spriteBatch.Begin(blendState: BlendState.NonPremultiplied);

@@ -252,10 +252,10 @@ namespace SYBETRO
             if (gamePadState.Triggers.Left >= .5)
             {
                 // Fires only on the frame the trigger crosses 0.5, not while held. Power-ups 4 and
-                // 5 pass the outer check but match no branch, so they fire nothing and stay set.
+                // 5 are not sonar power-ups, so they fire nothing and stay set.
                 if (previousState.Triggers.Left <= .5 && canfire)
                 {
-                    if (powerUp > 0 && !sonar.alive)
+                    if (powerUp > 0 && powerUp < 4 && !sonar.alive)
                     {
                         superfired = true;
                            //fire sonar wave

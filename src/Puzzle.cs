@@ -190,9 +190,14 @@ namespace SYBETRO
             GamePad.SetVibration(CurrentPlayer.getHIndex(), 0.0f, 0.0f);
 
             puzzlecue.Dispose();
-            // The bloom component stays in the game's component list, so it is hidden here rather
-            // than removed.
+            // The bloom component is hidden and taken out of the game's component list, since
+            // LoadContent adds a new one each time the screen opens.
             bloomComponent.Visible = false;
+            ScreenManager.Game.Components.Remove(bloomComponent);
+            bloomComponent.Dispose();
+            sound.Dispose();
+            wave.Dispose();
+            audio.Dispose();
             content.Unload();
         }
 
@@ -532,6 +537,8 @@ namespace SYBETRO
             if (!gamePadState_p1.IsConnected && player.connected)
             {
                 ScreenManager.AddScreen(new PauseMenuScreen(), CurrentPlayer.getPIndex());
+                paused = true;
+                puzzlecue.Pause();
                 player.connected = false;
             }
 
@@ -561,8 +568,8 @@ namespace SYBETRO
         public override void HandleInput(InputState input)
         {
             // Pad states are read here when not pausing. Unpausing happens only once input arrives
-            // with the player alive, so after death the screen stays paused until the retry menu
-            // restarts the level.
+            // with the player alive and the main pad connected, so after death the screen stays
+            // paused until the retry menu restarts the level, and a lost pad keeps it paused.
             if (input.IsPauseGame(CurrentPlayer.getPIndex()))
             {
                 ScreenManager.AddScreen(new PauseMenuScreen(), CurrentPlayer.getPIndex());
@@ -576,7 +583,7 @@ namespace SYBETRO
                 gamePadState_p1 = GamePad.GetState(CurrentPlayer.getPIndex());
                 gamePadState_p2 = GamePad.GetState(CurrentPlayer.getHIndex());
 
-                if (paused && player.alive)
+                if (paused && player.alive && gamePadState_p1.IsConnected)
                 {
                     paused = false;
                     // The pad state is captured again on resume, so the button that closed the

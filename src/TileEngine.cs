@@ -37,9 +37,9 @@ namespace SYBETRO
             // is less than the circle's radius, there is an intersection
             float distanceSquared = distanceToClosestPoint.LengthSquared();
 
-            // A center lying inside the rectangle gives a distance of zero and counts as no
-            // intersection, and so does exact contact at the radius.
-            return ((distanceSquared > 0) && (distanceSquared < (Radius * Radius)));
+            // A center lying inside the rectangle gives a distance of zero and counts as an
+            // intersection; exact contact at the radius does not.
+            return (distanceSquared < (Radius * Radius));
         }
     }
     class Background
@@ -228,6 +228,8 @@ namespace SYBETRO
                 if (sonar.alive == true)
                     sonar.Update();
             }
+            else if (sonar.alive == true)
+                sonar.Update();
         }
 
         private void PlayerCollision(ref Player player, ref Helper helper)
@@ -275,7 +277,7 @@ namespace SYBETRO
                 if (distance_To < distance)
                 {
                     isLit = true;
-                    if (Player_sonar.deathSonar == true)
+                    if (Player_sonar.deathSonar == true && Alive)
                     {
                         Alive = false;
                         enemykillcounter += 1;
@@ -388,8 +390,8 @@ namespace SYBETRO
                 spriteBatch.Draw(enemy_texture, position, null, enemy_FadeColour, 0,
                     new Vector2(enemy_texture.Width / 2, enemy_texture.Height / 2), Scale, SpriteEffects.None, 0.5f);
             }
-            // A live pulse is still drawn after its enemy dies, but it no longer updates because
-            // Update skips dead enemies.
+            // A live pulse is still drawn after its enemy dies, and Update runs it on until it
+            // dies too.
             if (sonar.alive)
                 sonar.Draw(spriteBatch);
         }

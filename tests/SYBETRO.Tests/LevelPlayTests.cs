@@ -282,6 +282,22 @@ namespace SYBETRO.Tests
                 Assert.Equal(0, puzzle.player.powerUp);
                 yield return run.Drawn(1);
                 Assert.Equal(Color.Gray, GameRun.Field<Color>(GameRun.Field<HUD>(puzzle, "Hud"), "powerUpType"));
+
+                // Set down right on a power-up, the ship takes it too. Its death pulse kills an
+                // enemy whose own pulse is alive, and that pulse still runs out.
+                yield return run.LoadLevel(9,
+                    "#####",
+                    "#P^E#",
+                    "#####");
+                BasicEnemy enemy = puzzle.enemies[0];
+                yield return (Func<bool>)(() => enemy.sonar.alive);
+                puzzle.player.position = puzzle.powerUps[0].position;
+                yield return 2;
+                Assert.Equal(1, puzzle.player.powerUp);
+                yield return run.Press("LT");
+                yield return (Func<bool>)(() => !GameRun.Field<bool>(enemy, "Alive"));
+                Assert.True(enemy.sonar.alive);
+                yield return (Func<bool>)(() => !enemy.sonar.alive);
             }
         }
 
@@ -317,6 +333,7 @@ namespace SYBETRO.Tests
                 yield return run.PlayerCanMove();
                 run.Pad("disconnect 1");
                 yield return run.Shown<PauseMenuScreen>();
+                Assert.True(GameRun.Field<bool>(puzzle, "paused"));
                 run.Pad("connect 1");
                 yield return run.Connected(PlayerIndex.One);
 

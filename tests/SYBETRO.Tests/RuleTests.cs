@@ -99,6 +99,15 @@ namespace SYBETRO.Tests
         }
 
         [Fact]
+        public void ThePlayerAndTheHelperNeverShareAPad()
+        {
+            CurrentPlayer.setPIndex(PlayerIndex.Two);
+            Assert.Equal(PlayerIndex.One, CurrentPlayer.getHIndex());
+            CurrentPlayer.setPIndex(PlayerIndex.One);
+            Assert.Equal(PlayerIndex.Two, CurrentPlayer.getHIndex());
+        }
+
+        [Fact]
         public void CameraFollowsThePlayerButStaysInsideTheLevelAndTheGrid()
         {
             Camera camera = new Camera();
