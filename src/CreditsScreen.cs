@@ -55,7 +55,7 @@ namespace SYBETRO
             gameFont = content.Load<SpriteFont>(@"Game\Font\tutorial");
             backgroundTexture = content.Load<Texture2D>("Menu/background");
 
-            gamePadState = GamePad.GetState((PlayerIndex)CurrentPlayer.getPIndex());
+            gamePadState = GamePad.GetState(CurrentPlayer.getPIndex());
 
 
             spriteBatch = ScreenManager.SpriteBatch;
@@ -106,7 +106,7 @@ namespace SYBETRO
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            gamePadState = GamePad.GetState((PlayerIndex)CurrentPlayer.getPIndex());
+            gamePadState = GamePad.GetState(CurrentPlayer.getPIndex());
 
             challenges.Update();
 

@@ -132,7 +132,7 @@ namespace SYBETRO
 				{
 					vibration = true;
 					VibrationTime = 0;
-                    sonar.Initialize(sonar_texture, position, true, (string)"super", 2.0f);
+                    sonar.Initialize(sonar_texture, position, true, "super", 2.0f);
                     sonar_Counter --;
 				}
 			}
@@ -146,7 +146,7 @@ namespace SYBETRO
 				{
 					vibration = true;
 					VibrationTime = 0;
-                    sonar.Initialize(sonar_texture, position, true, (string)"super", 2.0f);
+                    sonar.Initialize(sonar_texture, position, true, "super", 2.0f);
                     sonar_Counter --;
 				}
 			}

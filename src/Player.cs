@@ -92,7 +92,7 @@ namespace SYBETRO
         public void Initialize(Level level, Vector2 startPos, ref Puzzle puzzle)
         {
             // Stops any rumble left running from a previous level.
-            GamePad.SetVibration((PlayerIndex)CurrentPlayer.getPIndex(), 0, 0);
+            GamePad.SetVibration(CurrentPlayer.getPIndex(), 0, 0);
             this.level = level;
             this.puzzle = puzzle;
             position = startPos;
@@ -397,7 +397,7 @@ namespace SYBETRO
             if (vibration == true && VibrationTime < 0.2f)
             {
                 VibrationTime += 0.0166666675f;
-                GamePad.SetVibration((PlayerIndex)CurrentPlayer.getPIndex(), 1f, 1f);
+                GamePad.SetVibration(CurrentPlayer.getPIndex(), 1f, 1f);
                 if (VibrationTime >= 0.2f)
                 {
                     vibration = false;
@@ -406,7 +406,7 @@ namespace SYBETRO
             else if (vibration == false && VibrationTime >= 0.2f)
             {
                 VibrationTime = 0.0f;
-                GamePad.SetVibration((PlayerIndex)CurrentPlayer.getPIndex(), 0, 0);
+                GamePad.SetVibration(CurrentPlayer.getPIndex(), 0, 0);
             }
 
 

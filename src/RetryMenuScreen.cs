@@ -39,7 +39,7 @@ namespace SYBETRO
 
             confirmQuitScreen.Accepted += ConfirmQuitMessageBoxAccepted;
 
-            ScreenManager.AddScreen(confirmQuitScreen, (PlayerIndex)CurrentPlayer.getPIndex());
+            ScreenManager.AddScreen(confirmQuitScreen, CurrentPlayer.getPIndex());
 
         }
 
