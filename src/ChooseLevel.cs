@@ -114,7 +114,7 @@ namespace SYBETRO
             for (int i = 0; i < MAX_WINDOWS; i++)
             {
                 levelWindows[i] = new LevelWindows(content, viewport.Width);
-                levelWindows[i].Position = new Vector2((viewport.Width / 6) * multPos, height);
+                levelWindows[i].Position = new Vector2((viewport.Width / SPACING) * multPos, height);
 
                 if (multPos < 5)
                 {

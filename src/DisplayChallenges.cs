@@ -103,7 +103,7 @@ namespace SYBETRO
             for (int i = 0; i < MAX_WINDOWS; i++)
             {
                 challengeWins[i] = new ChallengeWin(content, viewport.Width);
-                challengeWins[i].Position = new Vector2((viewport.Width / 6) * xSpot, ySpot);
+                challengeWins[i].Position = new Vector2((viewport.Width / SPACING) * xSpot, ySpot);
                 challengeWins[i].achievementName = getName(i);
                 challengeWins[i].achievementDiscription = getDiscription(i);
                 // Index i must name the same challenge in all three lookups and in the unlocked

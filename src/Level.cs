@@ -300,7 +300,7 @@ namespace SYBETRO
         {
             // Tiles are 64 by 64 pixels. Tile (2, 3) covers pixels 128 to 191 in x and 192 to 255
             // in y.
-            return new Rectangle(x * 64, y * 64, 64, 64);
+            return new Rectangle(x * Tile.Width, y * Tile.Height, Tile.Width, Tile.Height);
         }
 
         #endregion

@@ -467,10 +467,10 @@ namespace SYBETRO
             Rectangle bounds = BoundingRectangle;
             // Tiles are 64 px. Ceiling - 1 leaves out a tile the box only touches: a right edge of
             // 128 gives tile 1, not 2.
-            int leftTile = (int)Math.Floor((float)bounds.Left / 64f);
-            int rightTile = (int)Math.Ceiling(((float)bounds.Right / 64f)) - 1;
-            int topTile = (int)Math.Floor((float)bounds.Top / 64f);
-            int bottomTile = (int)Math.Ceiling(((float)bounds.Bottom / 64f)) - 1;
+            int leftTile = (int)Math.Floor((float)bounds.Left / Tile.Width);
+            int rightTile = (int)Math.Ceiling(((float)bounds.Right / Tile.Width)) - 1;
+            int topTile = (int)Math.Floor((float)bounds.Top / Tile.Height);
+            int bottomTile = (int)Math.Ceiling(((float)bounds.Bottom / Tile.Height)) - 1;
 
             // For each potentially colliding tile,
             for (int y = topTile; y <= bottomTile; ++y)
