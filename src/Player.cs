@@ -166,7 +166,7 @@ namespace SYBETRO
             {
                 speed = new Vector2(8, -8);
                 // One frame at 60 updates per second; 3 s of speed lasts 180 calls.
-                speed_Timer -= 0.0166666675f;
+                speed_Timer -= 1.0f / 60.0f;
                 player_Colour = Color.Gold;
 
                 if (speed_Timer <= 0)
@@ -180,7 +180,7 @@ namespace SYBETRO
             if (powerUp == 5)
             {
                 invunerable = true;
-                invunerable_Timer -= 0.0166666675f;
+                invunerable_Timer -= 1.0f / 60.0f;
                 player_Colour = Color.LawnGreen;
                 if (invunerable_Timer <= 0)
                 {
@@ -204,7 +204,7 @@ namespace SYBETRO
 
             if (blind)
             {
-                blindCounter += 0.0166666675f;
+                blindCounter += 1.0f / 60.0f;
                 if (blindCounter > 5)
                 {
                     blind = false;
@@ -372,7 +372,7 @@ namespace SYBETRO
             //changing shooting abilities
             if (canfire == false) //toggling of sonar
             {
-                nosonar_trap_timer -= 0.0166666675f;
+                nosonar_trap_timer -= 1.0f / 60.0f;
 
                 if (nosonar_trap_timer <= 0)
                 {
@@ -383,7 +383,7 @@ namespace SYBETRO
 
             if (inverse == true) //toggling of inverted controls
             {
-                inverse_trap_timer -= 0.0166666675f;
+                inverse_trap_timer -= 1.0f / 60.0f;
 
                 if (inverse_trap_timer <= 0)
                 {
@@ -396,7 +396,7 @@ namespace SYBETRO
             //vibration code
             if (vibration == true && VibrationTime < 0.2f)
             {
-                VibrationTime += 0.0166666675f;
+                VibrationTime += 1.0f / 60.0f;
                 GamePad.SetVibration(CurrentPlayer.getPIndex(), 1f, 1f);
                 if (VibrationTime >= 0.2f)
                 {

@@ -907,7 +907,7 @@ namespace SYBETRO
             // A fixed step of 1/60 second per Update call is added, so tutorial timing follows
             // frame count rather than real elapsed time. For example, timer > 2 is reached after
             // about 120 updates.
-            timer += 0.016666668f;
+            timer += 1.0f / 60.0f;
 
             // Each hint is guarded by tutorialtext.Count, so it is added only once and in order.
             // Index 1 always refers to the second hint, and the clamping code below depends on
@@ -960,7 +960,7 @@ namespace SYBETRO
 
         private void Level1()
         {
-            timer += 0.016666668f;
+            timer += 1.0f / 60.0f;
 
             if (timer < 0.5f && tutorialtext.Count < 1)
             {
@@ -981,7 +981,7 @@ namespace SYBETRO
 
         private void Level2()
         {
-            timer += 0.016666668f;
+            timer += 1.0f / 60.0f;
             foreach (BasicEnemy adversary in enemies)
                 adversary.Lit = true;
 
@@ -1004,7 +1004,7 @@ namespace SYBETRO
 
         private void Level3()
         {
-            timer += 0.016666668f;
+            timer += 1.0f / 60.0f;
 
             if (tutorialtext.Count < 1)
             {
@@ -1025,7 +1025,7 @@ namespace SYBETRO
 
         private void Level4()
         {
-            timer += 0.016666668f;
+            timer += 1.0f / 60.0f;
 
             foreach (Traps trap in traps)
                 trap.isLit = true;
@@ -1062,7 +1062,7 @@ namespace SYBETRO
 
         private void Level5()
         {
-            timer += 0.016666668f;
+            timer += 1.0f / 60.0f;
 
             // The code assumes this level has at least one power-up; powerUps[0] would throw if
             // the grid had none.
@@ -1090,7 +1090,7 @@ namespace SYBETRO
 
         private void Level6()
         {
-            timer += 0.016666668f;
+            timer += 1.0f / 60.0f;
             if (tutorialtext.Count < 1)
             {
                 tutorialtext.Add(Tutorial.L6TryIt);
