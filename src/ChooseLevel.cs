@@ -136,8 +136,7 @@ namespace SYBETRO
 
             // The first levelIndex windows are unlocked; a levelIndex above MAX_WINDOWS would
             // index past the array.
-            int scroller = SaveLoad.gameData.levelIndex;
-            for (int i = 0; i < scroller; i++)
+            for (int i = 0; i < SaveLoad.gameData.levelIndex; i++)
             {
                 levelWindows[i].unlocked = true;
             }

@@ -84,10 +84,9 @@ namespace SYBETRO
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             gamePadState = GamePad.GetState(CurrentPlayer.getPIndex());
-            var gamePadButtons = gamePadState.Buttons;
 
 
-            if (gamePadButtons.B == ButtonState.Pressed)
+            if (gamePadState.Buttons.B == ButtonState.Pressed)
             {
                 if (previousState.Buttons.B == ButtonState.Released) // So that it doesn't loop whilst holding down key...
                 {
@@ -121,7 +120,7 @@ namespace SYBETRO
                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 // An alpha of 100 dims the background behind the controller picture.
                 spriteBatch.Draw(backgroundTexture, fullScreen, new Color(255, 255, 255,
-                              (100)));
+                              100));
                 // The pad image is centred on screen at 0.9 scale.
                 spriteBatch.Draw(Pad, new Vector2((viewport.Width / 2), (viewport.Height / 2)), null, Color.White, 0, new Vector2(Pad.Width / 2, Pad.Height / 2), 0.9f, SpriteEffects.None, 0f);
                 spriteBatch.DrawString(gameFont, ControllerText1, ControllerTextPos1, Color.White, 0, Vector2.Zero, 0.7f, SpriteEffects.None, 0);

@@ -61,9 +61,7 @@ namespace SYBETRO
         {
             // A stored zero time means the level has not been completed yet, so any new time
             // replaces it.
-            TimeSpan timehold = new TimeSpan(0, 0, 0);
-
-            if (time < TimeSpan.Parse(XmlTimeComplete[level]) || TimeSpan.Parse(XmlTimeComplete[level]) == timehold)
+            if (time < TimeSpan.Parse(XmlTimeComplete[level]) || TimeSpan.Parse(XmlTimeComplete[level]) == TimeSpan.Zero)
             {
                 if (level >= XmlTimeComplete.Count)
                 {

@@ -132,7 +132,7 @@ namespace SYBETRO.Tests
             {
                 yield return run.OpenLevel(0);
                 Puzzle puzzle = run.Puzzle;
-                Assert.Equal(Tutorial(puzzle)[0], SYBETRO.TutorialStrings.Tutorial.L01Welcome);
+                Assert.Equal(puzzle.tutorialtext[0], SYBETRO.TutorialStrings.Tutorial.L01Welcome);
                 Vector2 hint = puzzle.textposition[0] - puzzle.cameraPositionAxis;
                 Rectangle area = new Rectangle((int)hint.X - 300, (int)hint.Y - 10, 600, 40);
 
@@ -143,8 +143,6 @@ namespace SYBETRO.Tests
                 yield return run.CaptureFrame();
                 Assert.True(run.BrightPixels(area) < 10);
             }
-
-            List<string> Tutorial(Puzzle puzzle) => puzzle.tutorialtext;
         }
 
         [Fact]
