@@ -138,7 +138,7 @@ namespace SYBETRO
             isLit = PlayerSonar(helper.sonar); //update if we are lit up
             if (helper.alive)//IF THE HELPER IS ALIVE 
             {
-                if (fade <= 0 && isLit && fade <= 0)
+                if (fade <= 0 && isLit)
                  {
                      for (int j = 0; j < puzzle.particleSystem.Length; j++)
                      {
