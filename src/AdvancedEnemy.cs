@@ -529,11 +529,7 @@ namespace SYBETRO
             //else if there's wall to the bottom and on either side move down by 1
             else if (WallToTheBottom == true && WallToTheLeft == true && WallToTheRight == true && CollisionDown(ref walls) == false)
             {
-                if (CollisionDown(ref walls) == false)
-                {
-                    position.Y += 1;
-
-                }
+                position.Y += 1;
             }
             else if (WallToTheBottom == true && WallToTheLeft == true && WallToTheRight == true)
             {

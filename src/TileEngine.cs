@@ -225,10 +225,8 @@ namespace SYBETRO
 
                 if (helper_Collision == false)
                     helper.colour = Color.White;
-                if (sonar.alive == true)
-                    sonar.Update();
             }
-            else if (sonar.alive == true)
+            if (sonar.alive == true)
                 sonar.Update();
         }
 
